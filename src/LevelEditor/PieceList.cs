@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace LevelEditor {
+    [CreateAssetMenu]
+    public class PieceList : ScriptableObject {
+
+        public Piece[] pieces;
+
+
+    }
+}

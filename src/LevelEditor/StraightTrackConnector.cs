@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace LevelEditor {
+    [RequireComponent(typeof(TrackConnector))]
+    public class StraightTrackConnector : MonoBehaviour {
+
+    }
+}

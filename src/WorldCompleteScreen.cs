@@ -1,0 +1,23 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public sealed class WorldCompleteScreen : MonoBehaviour
+{
+	[SerializeField] private Text title;
+	[SerializeField] private Text subtitle;
+
+	public void show(Rating rating, string trophyId) {
+		// Maps the star rating to the localization key of its format string.
+		string formatSring = rating switch {
+			Rating.oneStar => "bronzify",
+			Rating.twoStars => "silverify",
+			Rating.threeStars => "goldify",
+			_ => null
+		};
+		string trophyDescription = ("trophy " + trophyId).localized();
+		string name = string.Format(formatSring.localized(), trophyDescription);
+		title.text = string.Format("trophy achieved".localized(), name);
+		// The subtitle key uses the rating's number, so twoStars gives "completed region 2".
+		subtitle.text = ("completed region " + ((int)rating)).localized();
+	}
+}
