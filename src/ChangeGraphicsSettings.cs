@@ -103,7 +103,7 @@ public sealed class ChangeGraphicsSettings : MonoBehaviour
 
 	void applyShadowSetting(GraphicsSettings.ShadowSetting setting)
 	{
-		if (setting == GraphicsSettings.ShadowSetting.none)
+		if (setting == GraphicsSettings.ShadowSetting.off)
 		{
 			QualitySettings.shadows = ShadowQuality.Disable;
 			return;

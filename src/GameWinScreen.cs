@@ -39,9 +39,9 @@ public sealed class GameWinScreen : MonoBehaviour
     {
         //Prepare the abstractions
         statsMove.perform(target: statsTarget, delay: 0);
-        // The darkener is snapped instantly rather than faded, so the background starts in a known
-        // state on every show.
-        darkener.perform(delay: 0, out_value: false, instant: true);
+        // The darkener fade is forced to restart, so the background starts in a known state on
+        // every show.
+        darkener.perform(delay: 0, inverse: false, force: true);
         fade.fadeIn();
 
         // Hat and buttons start hidden and are only revealed by animateHatsRoutine.
@@ -62,8 +62,8 @@ public sealed class GameWinScreen : MonoBehaviour
         }
 
         //Start exit animations
-        retryButton.perform(delay: 0, instant: true);
-        continueButton.perform(delay: 0, instant: true);
+        retryButton.perform(delay: 0, inverse: true);
+        continueButton.perform(delay: 0, inverse: true);
         statsMove.perform(target: statsOriginalPosition, delay: 0);
         darkener.fadeOut();
         fade.fadeOut();

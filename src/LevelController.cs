@@ -126,7 +126,7 @@ public sealed class LevelController : MonoBehaviour
         // object is left as it is.
         if(GetComponent<TracksManager>() == null)
         {
-            gameObject.AddComponent<TracksManager>().connectAllTracks((levelEditorMode) ? PlayMode.editor : PlayMode.game);
+            gameObject.AddComponent<TracksManager>().connectAllTracks((levelEditorMode) ? PlayMode.levelEditor : PlayMode.classic);
         }
         // Adds a new CombineStatic on every Start, with no check for an existing one.
         CombineStatic statics = gameObject.AddComponent<CombineStatic>();

@@ -24,7 +24,7 @@ public class TrophiesController : MonoBehaviour
 		var rating = this.worldController.calculateRatingForWorld(worldId, false);
 		// A world with no star hides its trophy. Any other rating shows it with a material picked
 		// below.
-		trophy.gameObject.SetActive(rating > Rating.noStar);
+		trophy.gameObject.SetActive(rating > Rating.notCompleted);
 
 		switch (rating)
 		{

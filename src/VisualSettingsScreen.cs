@@ -12,7 +12,7 @@ public sealed class VisualSettingsScreen : MonoBehaviour
 	public void applyAndReturn()
 	{
 		this.panel.saveProfile();
-		GetComponent<ChangeScene>().goToLevelSelect(reverse: true);
+		GetComponent<ChangeScene>().goToLevelSelect(animated: true);
 	}
 
 	public void showResolutions()

@@ -8,12 +8,9 @@ public sealed class WorldCompleteScreen : MonoBehaviour
 
 	public void show(Rating rating, string trophyId) {
 		// Maps the star rating to the localization key of its format string.
-		string formatSring = rating switch {
-			Rating.oneStar => "bronzify",
-			Rating.twoStars => "silverify",
-			Rating.threeStars => "goldify",
-			_ => null
-		};
+		string formatSring = rating == Rating.oneStar ? "bronzify" :
+			rating == Rating.twoStars ? "silverify" :
+			rating == Rating.threeStars ? "goldify" : null;
 		string trophyDescription = ("trophy " + trophyId).localized();
 		string name = string.Format(formatSring.localized(), trophyDescription);
 		title.text = string.Format("trophy achieved".localized(), name);
