@@ -244,7 +244,6 @@ namespace UnityEngine.SceneManagement
             active = new Scene { name = op.scene, handle = ++Scene.handles };
             PlayerLoop.levelLoadTime = Time.time;
             op.loaded = true;
-            Debug.Log("Loaded scene " + op.scene);
             if (sceneLoaded != null) sceneLoaded(active, LoadSceneMode.Single);
         }
     }
