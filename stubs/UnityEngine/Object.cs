@@ -91,9 +91,9 @@ namespace UnityEngine
             GameObject source = original as GameObject ?? (original as Component)?.gameObject;
             if (source == null)
             {
-                var map0 = new Dictionary<object, object>();
-                var copy = (Object)Activator.CreateInstance(original.GetType(), true);
-                Copier.CopyFields(original, copy, map0);
+                var material = original as Material;
+                var copy = material != null ? new Material(material) : (Object)Activator.CreateInstance(original.GetType(), true);
+                if (material == null) Copier.CopyFields(original, copy, new Dictionary<object, object>());
                 copy.name = original.name + " (Clone)";
                 return copy;
             }
@@ -144,10 +144,20 @@ namespace UnityEngine
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     bool engine = f.DeclaringType.Assembly == typeof(Object).Assembly;
-                    if (f.IsNotSerialized || f.IsInitOnly && !engine) continue;
+                    if (f.IsNotSerialized || f.IsInitOnly && !engine || !engine && !Serialized(f.FieldType)) continue;
                     if (engine || f.IsPublic || f.IsDefined(typeof(SerializeField), false)) list.Add(f);
                 }
             return fieldCache[type] = list.ToArray();
+        }
+
+        // The field types the engine serializes: others keep the copy's initial value.
+        static bool Serialized(Type t)
+        {
+            if (t.IsArray) return t.GetArrayRank() == 1 && Serialized(t.GetElementType());
+            if (t.IsGenericType) return t.GetGenericTypeDefinition() == typeof(List<>) && Serialized(t.GetGenericArguments()[0]);
+            if (typeof(Delegate).IsAssignableFrom(t)) return false;
+            return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || t.Assembly == typeof(Object).Assembly
+                || t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly;
         }
 
         internal static void CopyFields(object src, object dst, Dictionary<object, object> map)
@@ -174,7 +184,7 @@ namespace UnityEngine
                 foreach (var item in list) copy.Add(CopyValue(item, map));
                 return copy;
             }
-            if (t.IsSerializable || t.IsDefined(typeof(SerializableAttribute), false))
+            if (t.IsDefined(typeof(SerializableAttribute), false))
             {
                 object copy = t.IsValueType ? v : Activator.CreateInstance(t, true);
                 if (t.IsValueType && t.Assembly == typeof(Object).Assembly) return v;
