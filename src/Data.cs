@@ -30,7 +30,7 @@ public class Data : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-
+        if (cloud != null && cloud.hasCloudUpdates()) cloud.syncGameState();
     }
     void OnApplicationQuit()
     {
@@ -76,6 +76,7 @@ public class Data : MonoBehaviour
             saveFile = new SaveFile();
             saveData();
         }
+        cloud = DataSync.getPlatformSpecificCloud(this);
     }
     #endregion
 

@@ -80,7 +80,7 @@ public sealed class DataSync
         string cloudRatingString = cloud.cloudValue("world_rating_" + worldId.id);
         if (string.IsNullOrEmpty(cloudRatingString))
         {
-            data.setRatingForWorld(worldId, localRating);
+            cloud.setCloudValue("world_rating_" + worldId.id, "" + (int)localRating);
             return;
         }
         int intValue;
@@ -159,11 +159,10 @@ public sealed class DataSync
             if (! int.TryParse(rawVal, out value)) continue;
             if (device == deviceID)
             {
-                int prefsCoins = PlayerPrefs.GetInt("coins");
-                if (sum != prefsCoins)
+                if (value != data.getSaveFile().coins)
                 {
                     registerDeviceIfNeeded();
-                    cloud.setCloudValue("coins_" + this.deviceID(), ""+PlayerPrefs.GetInt("coins"));
+                    cloud.setCloudValue("coins_" + this.deviceID(), ""+data.getSaveFile().coins);
                     updatedForThisDevice = true;
                 }
             } else
@@ -174,7 +173,7 @@ public sealed class DataSync
         if (! updatedForThisDevice)
         {
             registerDeviceIfNeeded();
-            cloud.setCloudValue("coins_" + this.deviceID(), "" + PlayerPrefs.GetInt("coins"));
+            cloud.setCloudValue("coins_" + this.deviceID(), "" + data.getSaveFile().coins);
         }
         PlayerPrefs.SetInt("coins_cloud", sum);
 
