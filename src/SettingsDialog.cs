@@ -4,9 +4,8 @@ using UnityEngine.SceneManagement;
 public class SettingsDialog : MonoBehaviour {
 	public void clearProgress()
 	{
-		// Wipes every saved key, so reloading the level select rebuilds its state from empty
-		// preferences.
-		PlayerPrefs.DeleteAll();
+		// Starts a new save, so reloading the level select rebuilds its state from nothing.
+		Data.data().resetEverything();
 		SceneManager.LoadScene("Level select");
 	}
 
