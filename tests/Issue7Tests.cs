@@ -187,12 +187,11 @@ public class SettingsLanguagesAboutAndLoginTests : IDisposable
         dialog.gainCoins();
         Assert.Equal("Level select", scene());
         Assert.Equal(1000, Data.data().loadCoins());
-        dialog.freeGift();
-        Assert.Equal("Gift", scene());
-        dialog.intro();
-        Assert.Equal("Intro", scene());
-        control.outro();
-        Assert.Equal("Outro", scene());
+        foreach (var (press, name) in new (Action, string)[] { (dialog.freeGift, "Gift"), (dialog.intro, "Intro"), (control.outro, "Outro"), (control.replayIntro, "Intro"), (control.goToLevelSelect, "Level select") })
+        {
+            press();
+            Assert.Equal(name, scene());
+        }
     }
 
     [Fact]
@@ -239,6 +238,7 @@ public class SettingsLanguagesAboutAndLoginTests : IDisposable
     {
         var camera = new GameObject("Main Camera", typeof(Camera), typeof(PostProcessingBehaviour));
         camera.tag = "MainCamera";
+        camera.GetComponent<Camera>().depthTextureMode = DepthTextureMode.Depth;
         var purple = new Material(Shader.Find("Standard"));
         Game.set(camera.AddComponent<ChangeGraphicsSettings>(), "purpleMaterial", purple);
         var screen = add<VisualSettingsScreen>("Visual settings", active: false);
@@ -268,6 +268,7 @@ public class SettingsLanguagesAboutAndLoginTests : IDisposable
         Func<SettingId, VisualSettingButton> button = id => panel.GetComponentsInChildren<VisualSettingButton>().Single(b => b.id == (int)id);
         Func<SettingId, string> value = id => button(id).GetComponentsInChildren<Text>()[1].text;
         Assert.Equal(ids.Length, panel.transform.childCount);
+        Assert.Equal(DepthTextureMode.None, camera.GetComponent<Camera>().depthTextureMode);
         Assert.Equal("Medium", value(SettingId.shadowResolution));
         foreach (var id in new[] { SettingId.antialias, SettingId.vsync, SettingId.ambientOcclusion, SettingId.colorblind, SettingId.fullscreen })
             click(button(id));
