@@ -86,6 +86,7 @@ namespace UnityEngine
                 return rt;
             }
             var c = AddComponentRaw(type);
+            Copier.InitSerialized(c);
             PlayerLoop.Sync(c);
             return c;
         }

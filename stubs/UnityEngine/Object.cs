@@ -160,6 +160,24 @@ namespace UnityEngine
                 || t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly;
         }
 
+        /// <summary>Fills null serialized fields with empty values, as the engine does for a new component.</summary>
+        internal static void InitSerialized(object o, int depth = 0)
+        {
+            foreach (var f in Fields(o.GetType()))
+            {
+                Type t = f.FieldType;
+                if (f.GetValue(o) != null || f.DeclaringType.Assembly == typeof(Object).Assembly || typeof(Object).IsAssignableFrom(t)) continue;
+                if (t == typeof(string)) f.SetValue(o, "");
+                else if (t.IsArray) f.SetValue(o, Array.CreateInstance(t.GetElementType(), 0));
+                else if (depth < 7 && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null)
+                {
+                    object v = Activator.CreateInstance(t);
+                    if (!t.IsGenericType) InitSerialized(v, depth + 1);
+                    f.SetValue(o, v);
+                }
+            }
+        }
+
         internal static void CopyFields(object src, object dst, Dictionary<object, object> map)
         {
             foreach (var f in Fields(src.GetType())) f.SetValue(dst, CopyValue(f.GetValue(src), map));
@@ -197,7 +215,12 @@ namespace UnityEngine
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject { return (T)Activator.CreateInstance(typeof(T), true); }
+        public static T CreateInstance<T>() where T : ScriptableObject
+        {
+            var o = (T)Activator.CreateInstance(typeof(T), true);
+            Copier.InitSerialized(o);
+            return o;
+        }
     }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
