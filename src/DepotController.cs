@@ -102,9 +102,7 @@ public class DepotController : MonoBehaviour
 	{
 		if (selectedTrain == null) {
 			var skin = Preferences.skin;
-            // The upper bound is tracks.Length, not Length - 1, so a stored skin equal to the
-            // track count would go out of range.
-            skin = Utils.clamp(skin, 0, tracks.Length);
+            skin = Utils.clamp(skin, 0, tracks.Length - 1);
 			var track = tracks[skin];
 			if (track.unlocked) {
 				selectTrain (track.train, false);
@@ -121,7 +119,7 @@ public class DepotController : MonoBehaviour
 		for (int i = 0; i < tracks.Length; i++) {
 			var train = tracks [i].train;
 			var selected = train == selectedTrain;
-			train.setSelected (selected, true);
+			train.setSelected (selected, playHornAlways);
 			if (selected) {
 				Preferences.skin = i;
 				Analyse.selectedTrain (train.id);

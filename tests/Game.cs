@@ -63,4 +63,157 @@ public static class Game
         Object.DestroyImmediate(Data.data().gameObject);
         return Data.data();
     }
+
+    #region Issue 6
+    static readonly AnimationCurve line = AnimationCurve.Linear(0, 0, 1, 1);
+
+    public static T get<T>(object target, string field) { return (T)get(target, field); }
+
+    /// <summary>Sets serialized fields given as name, value, name, value...</summary>
+    static void setAll(object target, params object[] fields)
+    {
+        for (int i = 0; i < fields.Length; i += 2) set(target, (string)fields[i], fields[i + 1]);
+    }
+
+    static GameObject child(string name, Transform parent)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    /// <summary>A new object with the component; an inactive one runs no Awake until it is shown.</summary>
+    public static T part<T>(string name, bool active = true, Transform parent = null) where T : Component
+    {
+        var go = new GameObject(name);
+        go.SetActive(active);
+        if (parent) go.transform.SetParent(parent, false);
+        return go.AddComponent<T>();
+    }
+
+    /// <summary>A NumberLabel (with its Text) on the object of a T.</summary>
+    static T label<T>(string name, bool active) where T : Component
+    {
+        var component = part<T>(name, false);
+        set(component.GetComponent<NumberLabel>(), "text", component.GetComponent<UnityEngine.UI.Text>());
+        component.gameObject.SetActive(active);
+        return component;
+    }
+
+    /// <summary>Two skins under a wagon or its meshes, the first one shown as in the prefab.</summary>
+    public static void skins(Transform parent)
+    {
+        child("Skin 0", parent);
+        child("Skin 1", parent).SetActive(false);
+    }
+
+    /// <summary>The "EventSystem" and the main camera (InputHandler picking the Interactable layer,
+    /// CameraHandler, OutlineEffect) looking down from a pivot that HQIntroCamera pans.</summary>
+    static Camera camera()
+    {
+        part<UnityEngine.EventSystems.EventSystem>("EventSystem");
+        var pivot = part<HQIntroCamera>("Camera pivot").transform;
+        pivot.position = new Vector3(0, 20, 0);
+        var camera = part<Camera>("Main Camera", false, pivot);
+        camera.tag = "MainCamera";
+        camera.orthographic = true;
+        camera.orthographicSize = 10;
+        camera.transform.localRotation = Quaternion.Euler(90, 0, 0);
+        camera.gameObject.AddComponent<InputHandler>().layer = 1 << LayerMask.NameToLayer("Interactable");
+        var handler = camera.gameObject.AddComponent<CameraHandler>();
+        handler.constrainToBounds = handler.resetAfterFollow = false;
+        camera.gameObject.AddComponent<OutlineEffect>();
+        camera.gameObject.SetActive(true);
+        return camera;
+    }
+
+    /// <summary>Adds a locked train, "evil", that is never a random pick, to Data's catalogue.</summary>
+    public static TrainsController addEvilTrain()
+    {
+        var trains = Data.data().trainsController;
+        var all = trains.trains;
+        Array.Resize(ref all, all.Length + 1);
+        all[all.Length - 1] = new TrainInfo { title = "Evil", index = 2, id = "evil", country = "uk", year = "1999", available = true };
+        trains.trains = all;
+        return trains;
+    }
+
+    /// <summary>The "New depot" scene: a track every 4 units for each train id, with its doors, a
+    /// Selectable and its DepotTrain (horn, a collider with PickTrain); the train info panel, the fade.</summary>
+    public static DepotController depot(params string[] ids)
+    {
+        var camera = Game.camera();
+        var tracks = new DepotTrack[ids.Length];
+        for (int i = 0; i < ids.Length; i++)
+        {
+            var track = tracks[i] = part<DepotTrack>("Track " + i);
+            track.transform.position = new Vector3(i * 4, 0, 0);
+            track.gameObject.AddComponent<UnityEngine.UI.Selectable>();
+            var info = Data.data().trainsController.trainById(ids[i]);
+            var train = track.train = part<DepotTrain>("Train", true, track.transform);
+            train.id = info.id; train.title = info.title; train.country = info.country; train.year = info.year;
+            train.gameObject.AddComponent<AudioSource>().clip = new AudioClip { name = "horn", length = 1 };
+            setAll(train.GetComponent<TrainSelect>(), "curve", line, "size", 0.2f, "duration", 0.3f);
+            setAll(train.GetComponent<TrainAppear>(), "curve", line, "inverseCurve", line);
+            train.GetComponent<TrainAppear>().distance = 2;
+            train.GetComponent<TrainAppear>().duration = 0.5f;
+            var pick = part<PickTrain>("Pick", true, train.transform).gameObject;
+            pick.layer = LayerMask.NameToLayer("Interactable");
+            pick.AddComponent<BoxCollider>().size = new Vector3(2, 2, 2);
+            setAll(track, "closedDoor", child("Closed door", track.transform), "openDoor", child("Open door", track.transform));
+        }
+        var panel = part<DepotTrainInfo>("Train info", false);
+        setAll(panel.gameObject.AddComponent<Pop>(), "curve", line, "onPop", new UnityEngine.Events.UnityEvent());
+        setAll(panel, "title", part<UnityEngine.UI.Text>("Title", true, panel.transform), "country", part<UnityEngine.UI.Text>("Country", true, panel.transform),
+            "year", part<UnityEngine.UI.Text>("Year", true, panel.transform), "countryFlag", part<UnityEngine.UI.Image>("Flag", true, panel.transform));
+        var fade = part<Fade>("Fade", false);
+        fade.GetComponent<CanvasGroup>().alpha = 0;
+        var depot = part<DepotController>("Depot");
+        setAll(depot, "tracks", tracks, "trainInfo", panel, "fadeout", fade, "trainsController", Data.data().trainsController,
+            "selectionEffect", camera.GetComponent<OutlineEffect>(), "cameraAnimation", camera.transform.parent.GetComponent<HQIntroCamera>());
+        return depot;
+    }
+
+    /// <summary>The "Gift" scene: the gift, its open button, the flash, sounds, a hidden train of two
+    /// wagons (TrainSkin), its name, the coins, the counting label, the coins wagon, the coins label.</summary>
+    public static GiftSceneControl gift()
+    {
+        camera();
+        var train = part<ConstantForce>("Train", false);
+        train.enabled = false;
+        var wagons = new TrainSkin[2];
+        for (int i = 0; i < wagons.Length; i++)
+        {
+            wagons[i] = part<TrainSkin>("Wagon " + i, true, train.transform);
+            wagons[i].gameObject.AddComponent<Animator>();
+            skins(wagons[i].transform);
+        }
+        var coinsWagon = part<ConstantForce>("Coins wagon");
+        coinsWagon.enabled = false;
+        coinsWagon.gameObject.AddComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezePositionZ | RigidbodyConstraints.FreezeRotation;
+        var count = label<GiftCoinsLabel>("Count", false);
+        count.countTo = 1000;
+        set(count, "countCurve", line);
+        var coins = new GameObject("Coins");
+        coins.SetActive(false);
+        var gift = part<GiftSceneControl>("Gift scene");
+        gift.gameObject.AddComponent<AudioSource>();
+        setAll(gift, "trainsController", Data.data().trainsController, "gift", part<Animator>("Gift"), "openButton", part<Pop>("Open", false),
+            "flash", part<Fade>("Flash", false), "giftOpenSound", part<AudioSource>("Open sound"), "wagons", wagons, "train", train.gameObject,
+            "trainName", part<UnityEngine.UI.Text>("Train name", false), "coins", coins, "countLabel", count.gameObject,
+            "coinsWagon", coinsWagon.gameObject, "coinsLabel", label<NumberLabel>("Coins label", true), "background", part<GiftSceneBackground>("Background"),
+            "drums", part<AudioSource>("Drums"), "winMusic", part<AudioSource>("Win music"), "changeScene", part<ChangeScene>("Change scene"));
+        return gift;
+    }
+
+    /// <summary>A mouse press and release over the object, as InputHandler reads a tap.</summary>
+    public static void tap(Transform target)
+    {
+        Input.mousePosition = Camera.main.WorldToScreenPoint(target.position);
+        Input.Set(0, true);
+        frames(1);
+        Input.Set(0, false);
+        frames(1);
+    }
+    #endregion
 }
