@@ -9,7 +9,7 @@ public class Bobbing : MonoBehaviour {
     
 	void Start () {
 		initialRotation = transform.localEulerAngles;
-		zOnTap = transform.localEulerAngles.x;
+		zOnTap = transform.localEulerAngles.z;
 	}
 
 	/// <summary>

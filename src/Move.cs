@@ -30,7 +30,6 @@ public class Move : MonoBehaviour
 
 	private void Start()
 	{
-		rectTransform = GetComponent<RectTransform>();
 		if (trigger == Trigger.Start)
 		{
 			perform(delay);
@@ -39,6 +38,7 @@ public class Move : MonoBehaviour
 
 	private void OnEnable()
 	{
+		rectTransform = GetComponent<RectTransform>();
 		if (trigger == Trigger.OnEnable)
 		{
 			perform(delay);

@@ -91,6 +91,7 @@ namespace UnityEngine
             GameObject source = original as GameObject ?? (original as Component)?.gameObject;
             if (source == null)
             {
+                if (original is Material) return new Material((Material)original) { name = original.name + " (Clone)" };
                 var map0 = new Dictionary<object, object>();
                 var copy = (Object)Activator.CreateInstance(original.GetType(), true);
                 Copier.CopyFields(original, copy, map0);
