@@ -29,10 +29,10 @@ public class LevelEnterButton : MonoBehaviour
     }
 
     /// <summary>
-    /// The argument is ignored; the button is always left enabled.
+    /// Only an available level's enter button takes clicks.
     /// </summary>
     public void setAvailable(bool available)
     {
-        button.enabled = true;
+        button.enabled = available;
     }
 }

@@ -237,7 +237,7 @@ public sealed class LevelSelectController : MonoBehaviour {
 		world?.setSelected(true);
 
 		// Ui availability
-		ui.setBackButtonActive(world);
+		ui.setBackButtonActive(world != null, true);
 
 		// Region unlock button
 		if(world == null) {
@@ -570,7 +570,7 @@ public sealed class LevelSelectController : MonoBehaviour {
 		ui.showAllButtons();
 
 		// Camera need not follow rocket up
-		Camera.main.GetComponent<CameraHandler>().startFollowing();
+		Camera.main.GetComponent<CameraHandler>().stopFollowing();
 
 		// Buildbutton
 		buildButton.setLocked(false);

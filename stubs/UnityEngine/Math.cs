@@ -227,7 +227,7 @@ namespace UnityEngine
             get
             {
                 Vector3 f = this * Vector3.forward, u = this * Vector3.up, r = this * Vector3.right;
-                float ex = Mathf.Asin(-f.y) * Mathf.Rad2Deg, ey, ez;
+                float ex = Mathf.Asin(Mathf.Clamp(-f.y, -1f, 1f)) * Mathf.Rad2Deg, ey, ez;
                 if (Mathf.Abs(f.y) < 0.9999f)
                 {
                     ey = Mathf.Atan2(f.x, f.z) * Mathf.Rad2Deg;
@@ -523,6 +523,7 @@ namespace UnityEngine
     public class AnimationCurve
     {
         public Keyframe[] keys;
+        public AnimationCurve() : this(new Keyframe[0]) { }
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
         public int length { get { return keys.Length; } }
         public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
