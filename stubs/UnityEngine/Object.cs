@@ -144,13 +144,13 @@ namespace UnityEngine
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     bool engine = f.DeclaringType.Assembly == typeof(Object).Assembly;
-                    if (f.IsNotSerialized || f.IsInitOnly && !engine || !engine && !Serialized(f.FieldType)) continue;
+                    if (f.IsNotSerialized || f.IsInitOnly && !engine) continue;
                     if (engine || f.IsPublic || f.IsDefined(typeof(SerializeField), false)) list.Add(f);
                 }
             return fieldCache[type] = list.ToArray();
         }
 
-        // The field types the engine serializes: others keep the copy's initial value.
+        // The field types the engine serializes.
         static bool Serialized(Type t)
         {
             if (t.IsArray) return t.GetArrayRank() == 1 && Serialized(t.GetElementType());
@@ -166,7 +166,7 @@ namespace UnityEngine
             foreach (var f in Fields(o.GetType()))
             {
                 Type t = f.FieldType;
-                if (f.GetValue(o) != null || f.DeclaringType.Assembly == typeof(Object).Assembly || typeof(Object).IsAssignableFrom(t)) continue;
+                if (f.GetValue(o) != null || f.DeclaringType.Assembly == typeof(Object).Assembly || typeof(Object).IsAssignableFrom(t) || !Serialized(t)) continue;
                 if (t == typeof(string)) f.SetValue(o, "");
                 else if (t.IsArray) f.SetValue(o, Array.CreateInstance(t.GetElementType(), 0));
                 else if (depth < 7 && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null)
@@ -202,7 +202,7 @@ namespace UnityEngine
                 foreach (var item in list) copy.Add(CopyValue(item, map));
                 return copy;
             }
-            if (t.IsDefined(typeof(SerializableAttribute), false))
+            if (t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly)
             {
                 object copy = t.IsValueType ? v : Activator.CreateInstance(t, true);
                 if (t.IsValueType && t.Assembly == typeof(Object).Assembly) return v;
