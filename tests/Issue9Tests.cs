@@ -418,7 +418,7 @@ public class AnimationAndEffectTests
         Assert.Equal(new Vector3(0, 5, 0), rig.transform.localPosition);
         Assert.False(smoke);
         Game.seconds(1f);
-        Assert.InRange(stars.transform.position.x, -3.4f, -3.2f);
+        Assert.InRange(stars.transform.position.x, -3.4f, -3.19f);
         Assert.Equal(6f * 1.65f, Quaternion.Angle(Quaternion.identity, wheel.transform.localRotation), 0);
         Assert.Equal(0, player.volume, 1);
         Assert.InRange(int.Parse(fps.GetComponent<Text>().text.Substring(5)), 59, 61);

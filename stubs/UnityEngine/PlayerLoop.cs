@@ -11,12 +11,13 @@ namespace UnityEngine
 {
     public static class Time
     {
-        public static float time { get; internal set; }
+        internal static double scaled, unscaled;
+        public static float time { get { return (float)scaled; } }
         public static float deltaTime { get; internal set; }
-        public static float unscaledTime { get; internal set; }
+        public static float unscaledTime { get { return (float)unscaled; } }
         public static float unscaledDeltaTime { get; internal set; }
         public static float realtimeSinceStartup { get { return unscaledTime; } }
-        public static float timeSinceLevelLoad { get { return time - PlayerLoop.levelLoadTime; } }
+        public static float timeSinceLevelLoad { get { return (float)(scaled - PlayerLoop.levelLoadTime); } }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; internal set; }
@@ -43,7 +44,7 @@ namespace UnityEngine
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<Object> pendingDestroys = new List<Object>();
         internal static readonly List<KeyValuePair<float, Object>> delayedDestroys = new List<KeyValuePair<float, Object>>();
-        internal static float levelLoadTime;
+        internal static double levelLoadTime;
         internal static string pendingScene;
         static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 
@@ -105,9 +106,9 @@ namespace UnityEngine
             Input.BeginFrame();
             Time.frameCount++;
             Time.unscaledDeltaTime = dt;
-            Time.unscaledTime += dt;
+            Time.unscaled += dt;
             Time.deltaTime = dt * Time.timeScale;
-            Time.time += Time.deltaTime;
+            Time.scaled += Time.deltaTime;
 
             foreach (var b in Behaviours()) if (b.running && !b.started) { b.started = true; Send(b, "Start"); }
             Physics.SendTriggers();

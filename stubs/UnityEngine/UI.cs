@@ -242,7 +242,7 @@ namespace UnityEngine.SceneManagement
             foreach (var go in GameObject.all.ToArray())
                 if (go.transform.parent == null && go.scene != Scene.dontDestroyOnLoad) PlayerLoop.DestroyNow(go);
             active = new Scene { name = op.scene, handle = ++Scene.handles };
-            PlayerLoop.levelLoadTime = Time.time;
+            PlayerLoop.levelLoadTime = Time.scaled;
             op.loaded = true;
             if (sceneLoaded != null) sceneLoaded(active, LoadSceneMode.Single);
         }
