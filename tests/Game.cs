@@ -2,9 +2,11 @@
 // Data prefab, frames, and serialized fields set as a scene would.
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -63,4 +65,337 @@ public static class Game
         Object.DestroyImmediate(Data.data().gameObject);
         return Data.data();
     }
+
+    #region Issue 5
+    /// <summary>The objects of the "Editor" scene that the issue 5 tests read and drive.</summary>
+    public sealed class EditorScene
+    {
+        public LevelEditor.EditorController controller;
+        public LevelEditor.EditorInput input;
+        public LevelEditor.LevelEditorUI ui;
+        public LevelEditor.AutoSave autoSave;
+        public LevelEditor.EditorTracksManager tracks;
+        public LevelEditor.PropertiesPanelUI properties;
+        public LevelEditor.SavePanelUI save;
+        public LevelEditor.StationEditUI station;
+        public GameObject toolbar, indicators, tabs;
+        public Transform buttons;
+        public MouseoverTextUI mouseover;
+        public LevelEditor.CustomLevel level { get { return controller.level; } }
+    }
+
+    public static LevelEditor.Piece[] pieces;
+    public static LevelEditor.PieceBundle[] themes;
+    public static LevelEditor.Piece piece(string name) { return pieces.First(p => p.name == name); }
+
+    /// <summary>Adds a component (or takes the one RequireComponent added) and sets fields from name, value pairs.</summary>
+    public static T add<T>(this GameObject go, params object[] fields) where T : Component
+    {
+        T c = go.GetComponent<T>() ?? go.AddComponent<T>();
+        for (int i = 0; i < fields.Length; i += 2)
+        {
+            var f = typeof(T).GetField((string)fields[i], BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+            f.SetValue(c, f.FieldType.IsEnum ? Enum.ToObject(f.FieldType, fields[i + 1]) : fields[i + 1]);
+        }
+        return c;
+    }
+
+    /// <summary>A new object under the parent; with no parent, a prefab under the assets.</summary>
+    public static GameObject node(string name, Transform parent = null, bool active = true)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent ?? Host.assets(), false);
+        go.SetActive(active);
+        return go;
+    }
+
+    static Material material(string name) { return new Material(Shader.Find("Standard")) { name = name }; }
+
+    static GameObject box(GameObject parent, Vector3 position, Vector3 size, params Material[] materials)
+    {
+        var go = node("Mesh", parent.transform);
+        go.transform.localPosition = position;
+        go.transform.localScale = size;
+        var cube = new Mesh { vertices = Enumerable.Range(0, 8).Select(i => new Vector3((i & 1) - 0.5f, (i >> 1 & 1) - 0.5f, (i >> 2) - 0.5f)).ToArray() };
+        go.add<MeshFilter>("sharedMesh", cube);
+        go.add<MeshRenderer>("sharedMaterials", materials.Length > 0 ? materials : new[] { material("Track") });
+        return go;
+    }
+
+    static TrackConnector connector(Transform parent, string name, Vector3 position, Vector3 direction, bool collider = true)
+    {
+        var go = node(name, parent);
+        go.layer = LayerMask.NameToLayer("TrackConnectors");
+        go.transform.localPosition = position;
+        go.transform.localRotation = Quaternion.LookRotation(direction);
+        go.transform.localScale = Vector3.one * 0.1f;
+        if (collider) go.add<BoxCollider>();
+        return go.add<TrackConnector>();
+    }
+
+    /// <summary>A track piece entering at its back edge heading forward, its points named as prefabs name them.</summary>
+    static GameObject track(Transform parent, string name, string tag, Vector3 endDirection, params Vector3[] points)
+    {
+        var go = node(name, parent);
+        go.tag = tag;
+        go.add<TrackPiece>();
+        connector(go.transform, "Start", points[0], Vector3.back);
+        connector(go.transform, "End", points[points.Length - 1], endDirection);
+        for (int i = 0; i < points.Length; i++) node("Cube " + (i + 1).ToString("00"), go.transform).add<TrackPoint>().transform.localPosition = points[i];
+        box(go, Vector3.zero, new Vector3(0.2f, 0.02f, 1f));
+        return go;
+    }
+
+    static GameObject vehicle<T>(string name, out GameObject model) where T : Train
+    {
+        model = node(name + " model");
+        box(node("Engine", model.transform), Vector3.up * 0.1f, Vector3.one * 0.1f);
+        var root = node(name);
+        var engine = node("Engine", root.transform);
+        engine.add<T>("length", 0.4f, "speed", 0.001f, "mesh", box(engine, Vector3.up * 0.1f, Vector3.one * 0.1f), "seats", new System.Collections.Generic.List<GameObject>(),
+            "materials", new Material[0], "brakeParticles", new ParticleSystem[0], "brakeLights", new GameObject[0]);
+        return root;
+    }
+
+    static LevelEditor.Piece newPiece(string name, LevelEditor.PieceType type, int theme, GameObject prefab, GameObject substitute = null, bool snap = true)
+    {
+        var p = ScriptableObject.CreateInstance<LevelEditor.Piece>();
+        p.name = p.editorName = name;
+        p.type = type;
+        p.pieceBundle = themes[theme];
+        p.prefab = prefab;
+        p.editorSubstitute = substitute;
+        p.snap = snap;
+        p.symmetrical = type == LevelEditor.PieceType.road || name == "Track - Straight";
+        p.thumbnail = new Texture2D(64, 64);
+        return p;
+    }
+
+    /// <summary>The piece assets: a grass theme with tracks, a switch, a station, a train, a road and a car, a winter theme with a snowman, and a desert theme.</summary>
+    static void buildPieces()
+    {
+        themes = new[] { "grass", "winter", "desert" }.Select(id =>
+        {
+            var theme = ScriptableObject.CreateInstance<LevelEditor.PieceBundle>();
+            theme.id = theme.name = id;
+            theme.island = node(id + " island");
+            theme.music = new AudioClip { name = id + " music" };
+            return theme;
+        }).ToArray();
+        var straight = new[] { new Vector3(0, 0, -0.5f), Vector3.zero, new Vector3(0, 0, 0.5f) };
+        var turn = new[] { new Vector3(0, 0, -0.5f), new Vector3(0.146f, 0, -0.146f), new Vector3(0.5f, 0, 0) };
+        var straightTrack = track(null, "Track straight", "Rail", Vector3.forward, straight);
+        straightTrack.add<LevelEditor.StraightTrack>();
+        var trackSwitch = node("Track switch");
+        track(trackSwitch.transform, "Straight", "Rail", Vector3.forward, straight);
+        track(trackSwitch.transform, "Turn", "Rail", Vector3.right, turn);
+        trackSwitch.add<LevelEditor.EditorSwitchPiece>();
+        trackSwitch.add<TrackSwitch>("fromConnector", connector(trackSwitch.transform, "From", straight[0], Vector3.back, false),
+            "toConnector", connector(trackSwitch.transform, "To", straight[0], Vector3.forward, false),
+            "arrows", new[] { box(trackSwitch, new Vector3(0, 0, 0.3f), Vector3.one * 0.1f), box(trackSwitch, new Vector3(0.3f, 0, 0), Vector3.one * 0.1f) });
+        var station = node("Station");
+        var stationModel = node("Station model");
+        box(stationModel, Vector3.zero, new Vector3(0.5f, 0.2f, 1), material("Base"), material("Variable"));
+        station.add<AudioSource>();
+        station.add<Station>("materials", Enumerable.Range(0, 4).Select(i => material("Type " + i)).ToArray(), "platforms", new[] { station.transform },
+            "stationMesh", box(station, Vector3.zero, new Vector3(0.5f, 0.2f, 1), material("Base"), material("Variable")), "spawnRate", 100000);
+        GameObject trainModel, carModel;
+        var train = vehicle<Train>("Train", out trainModel);
+        var car = vehicle<Car>("Car", out carModel);
+        var snowman = node("Snowman");
+        box(snowman, Vector3.zero, Vector3.one * 0.3f);
+        pieces = new[] {
+            newPiece("Track - Straight", LevelEditor.PieceType.track, 0, straightTrack),
+            newPiece("Track - Turn", LevelEditor.PieceType.track, 0, track(null, "Track turn", "Rail", Vector3.right, turn)),
+            newPiece("Track - Switch", LevelEditor.PieceType.trackSwitch, 0, trackSwitch),
+            newPiece("Station", LevelEditor.PieceType.station, 0, station, stationModel),
+            newPiece("Train", LevelEditor.PieceType.train, 0, train, trainModel, false),
+            newPiece("Road", LevelEditor.PieceType.road, 0, track(null, "Road straight", "Road", Vector3.forward, straight)),
+            newPiece("Car", LevelEditor.PieceType.car, 0, car, carModel, false),
+            newPiece("Snowman", LevelEditor.PieceType.decoration, 1, snowman),
+        };
+    }
+
+    static NumberLabel label(GameObject parent)
+    {
+        var go = node("Label", parent.transform);
+        return go.add<NumberLabel>("text", go.add<Text>());
+    }
+
+    static AudioSourceVolume volume(GameObject go) { return go.add<AudioSourceVolume>("audioSource", go.add<AudioSource>(), "curve", AnimationCurve.Linear(0, 0, 1, 1)); }
+
+    static Fade fade(GameObject parent, string name = "Fade") { return node(name, parent.transform).add<Fade>(); }
+
+    /// <summary>A pop that plays when its object is enabled and disables it after popping out.</summary>
+    static Pop pop(GameObject go) { return go.add<Pop>("trigger", 2, "onPop", new UnityEngine.Events.UnityEvent(), "curve", AnimationCurve.Linear(0, 0, 1, 1), "inverseCurve", AnimationCurve.Linear(0, 1, 1, 0)); }
+
+    /// <summary>The level controller prefab that play mode copies: a LevelController in editor mode with its game canvas.</summary>
+    static LevelController levelControllerPrefab()
+    {
+        var root = node("Level controller");
+        var canvas = node("Game canvas", root.transform);
+        var music = node("Music", canvas.transform);
+        music.tag = "Music";
+        var ambience = node("Ambience", canvas.transform);
+        var clock = node("Clock", canvas.transform);
+        var intro = node("Intro", canvas.transform, false);
+        var darkener = fade(intro);
+        darkener.gameObject.add<Image>();
+        var move = node("Stats", intro.transform);
+        var ui = canvas.add<GameCanvas>("audioHandler", canvas.add<AudioHandler>("musicPlayer", music.add<AudioSource>(), "ambiencePlayer", ambience.add<AudioSource>(),
+                "musicVolume", volume(music), "ambienceVolume", volume(ambience)),
+            "coinsGained", label(canvas), "coinsTotal", label(canvas), "passengersTransported", label(canvas), "passengersTotal", label(canvas),
+            "stats", canvas.add<StatsPanel>("timeLeft", label(canvas), "secondsLabel", canvas.add<Text>(), "clock", clock.add<ClockParent>("greenClock",
+                node("Green", clock.transform).add<Clock>(), "yellowClock", node("Yellow", clock.transform).add<Clock>(), "redClock", node("Red", clock.transform).add<Clock>())),
+            "introScreen", intro.add<GameIntroScreen>("statsTarget", move.add<RectTransform>(), "statsOriginalPosition", move.transform, "darkener", darkener,
+                "statsMove", move.add<PanelMove>("rect", move.transform, "curve", AnimationCurve.Linear(0, 0, 1, 1)), "fade", fade(intro), "levelName", node("Name", intro.transform).add<Text>()),
+            "pauseScreen", node("Pause", canvas.transform, false).add<GamePauseScreen>("levelName", canvas.GetComponent<Text>()),
+            "gameOverScreen", node("Game over", canvas.transform, false).add<GameOverScreen>(), "winScreen", node("Win", canvas.transform, false).add<GameWinScreen>());
+        return root.add<LevelController>("ui", ui, "levelEditorMode", true);
+    }
+
+    static LevelEditor.PieceTabUI tab(GameObject parent, LevelEditor.PieceType type)
+    {
+        var go = node(type.ToString(), parent.transform);
+        go.add<Button>();
+        return go.add<LevelEditor.PieceTabUI>("background", go.add<Image>(), "text", node("Text", go.transform).add<Text>(), "type", type);
+    }
+
+    static LevelEditor.ThemeButtonUI themeButton(GameObject parent, int theme)
+    {
+        var go = node("Theme", parent.transform);
+        return go.add<LevelEditor.ThemeButtonUI>("_theme", themes[theme], "_button", go.add<Button>(), "img", go.add<Image>(),
+            "lockedOverlay", node("Locked", go.transform, false).add<Image>(), "lockedChest", node("Chest", go.transform).add<Image>());
+    }
+
+    static InputField field(GameObject parent) { return node("Field", parent.transform).add<InputField>(); }
+
+    static Button button(GameObject parent)
+    {
+        var go = node("Button", parent.transform);
+        go.add<Image>();
+        return go.add<Button>();
+    }
+
+    /// <summary>
+    /// What the "Editor" scene holds: camera rig, event system, EditorController with the tracks
+    /// manager, placements, autosave, themes and pieces, EditorInput, and the editor UI with its panels.
+    /// </summary>
+    public static EditorScene editor()
+    {
+        if (pieces == null) buildPieces();
+        Data.data().unlockPieceBundle(themes[0]);
+        var e = new EditorScene();
+        var root = new GameObject("Editor scene");
+        root.SetActive(false);
+        node("EventSystem", root.transform).add<UnityEngine.EventSystems.EventSystem>();
+        var rig = node("Camera rig", root.transform);
+        rig.transform.position = Vector3.up * 20;
+        var cam = node("Main Camera", rig.transform);
+        cam.tag = "MainCamera";
+        cam.transform.rotation = Quaternion.Euler(90, 0, 0);
+        cam.add<Camera>("orthographic", true);
+        var outlineEffect = cam.add<OutlineEffect>();
+        var inputHandler = cam.add<InputHandler>();
+        var plane = node("Plane", root.transform);
+        plane.layer = LayerMask.NameToLayer("EditorPlane");
+        plane.add<BoxCollider>("size", new Vector3(200, 0, 200));
+
+        var go = node("Editor", root.transform);
+        e.tracks = go.add<LevelEditor.EditorTracksManager>();
+        e.autoSave = go.add<LevelEditor.AutoSave>();
+        var list = ScriptableObject.CreateInstance<LevelEditor.PieceList>();
+        list.pieces = pieces;
+        go.add<LevelEditor.Pieces>("pieceList", list);
+        go.add<LevelEditor.Themes>("bundles", themes);
+        go.add<LevelEditor.TrainModelConnector>("tracksManager", e.tracks);
+        e.indicators = node("Indicators", root.transform);
+        e.indicators.add<LevelEditor.DisconnectedTrackDetector>("tracksManager", e.tracks, "disconnectedRailIndicatorPrefab", node("Rail end"), "disconnectedRoadIndicatorPrefab", node("Road end"));
+
+        var input = node("Input", root.transform);
+        e.input = input.add<LevelEditor.EditorInput>("trackPlacement", go.add<LevelEditor.TrackPlacement>("tracksManager", e.tracks),
+            "trainPlacement", go.add<LevelEditor.TrainPlacement>("tracksManager", e.tracks), "carPlacement", go.add<LevelEditor.CarPlacement>("tracksManager", e.tracks),
+            "inputHandler", inputHandler, "interactionManager", input.add<LevelEditor.InteractionManager>(), "mouse", input.add<LevelEditor.EditorMouse>("camera", cam.GetComponent<Camera>()),
+            "outline", input.add<LevelEditor.EditorOutline>("outlineEffect", outlineEffect), "cursor", input.add<LevelEditor.EditorCursor>("bulldozerPrefab", node("Bulldozer")));
+        Game.set(input.GetComponent<LevelEditor.EditorCursor>(), "outline", input.GetComponent<LevelEditor.EditorOutline>());
+
+        var canvas = node("Canvas", root.transform);
+        var darken = fade(canvas, "Darken");
+        e.toolbar = node("Toolbar", canvas.transform);
+        e.buttons = node("Pieces", e.toolbar.transform).transform;
+        e.tabs = node("Tabs", e.toolbar.transform);
+        var mouseover = node("Mouseover", canvas.transform, false);
+        e.mouseover = mouseover.add<MouseoverTextUI>("label", mouseover.add<Text>());
+        var panel = node("Properties", canvas.transform, false);
+        pop(panel);
+        e.properties = panel.add<LevelEditor.PropertiesPanelUI>("levelNameField", field(panel), "passengerGoalField", field(panel), "timeLimitField", field(panel),
+            "themeButtons", new[] { themeButton(panel, 0), themeButton(panel, 1), themeButton(panel, 2) }, "darken", darken);
+        panel = node("Save", canvas.transform, false);
+        pop(panel);
+        e.save = panel.add<LevelEditor.SavePanelUI>("resultText", panel.add<Text>(), "inputField", field(panel), "darken", darken);
+        panel = node("Station edit", canvas.transform, false);
+        panel.add<RectTransform>();
+        pop(panel);
+        e.station = panel.add<LevelEditor.StationEditUI>();
+        foreach (var name in new[] { "stationButton1", "stationButton2", "stationButton3", "stationButton4", "passengerButton1", "passengerButton2", "passengerButton3", "passengerButton4" })
+            Game.set(e.station, name, button(panel));
+        input.add<LevelEditor.InteractionManager>("stationEditUI", e.station);
+
+        var pieceButton = node("Piece button");
+        pieceButton.add<LevelEditor.PieceButtonUI>("_button", pieceButton.add<Button>(), "background", pieceButton.add<Image>(), "thumbnail", node("Thumbnail", pieceButton.transform).add<Image>(),
+            "lockedOverlay", node("Locked", pieceButton.transform, false).add<Image>(), "lockedChest", node("Chest", pieceButton.transform).add<Image>(), "mouseoverText", pieceButton.add<MouseoverText>());
+        e.ui = canvas.add<LevelEditor.LevelEditorUI>("pieceButtonPrefab", pieceButton.GetComponent<LevelEditor.PieceButtonUI>(), "pieceButtonParent", e.buttons, "mouseoverTextUI", e.mouseover,
+            "tabs", Enum.GetValues(typeof(LevelEditor.PieceType)).Cast<LevelEditor.PieceType>().Select(type => tab(e.tabs, type)).ToArray(),
+            "toolbar", e.toolbar, "propertiesPanel", e.properties, "savePanel", e.save);
+
+        var audio = node("Editor audio", go.transform);
+        e.controller = go.add<LevelEditor.EditorController>("levelControlPrefab", levelControllerPrefab(), "editorUI", e.ui, "input", e.input, "tracksManager", e.tracks,
+            "editorAudio", audio.add<LevelEditor.EditorAudio>("audioSource", audio.add<AudioSource>()), "editorParticles", go.add<LevelEditor.EditorParticles>("buildParticlesPrefab", node("Build"), "demolishParticlesPrefab", node("Demolish")),
+            "autoSave", e.autoSave, "inputHandler", inputHandler, "outlineUnderCursor", cam.add<OutlineObjectUnderCursor>(), "cameraHandler", cam.add<CameraHandler>());
+        foreach (var removed in new[] { input, e.toolbar, e.indicators }) removed.add<LevelEditor.RemoveInPlayMode>("editor", e.controller);
+        root.SetActive(true);
+        return e;
+    }
+
+    /// <summary>Places three joined straights along z and a train on the middle one.</summary>
+    public static void line(this EditorScene e)
+    {
+        for (int z = 0; z < 3; z++) e.place("Track - Straight", 0, z);
+        e.select("Train");
+        click(0.05f, 1.1f);
+    }
+
+    /// <summary>Points the mouse at a spot of the editor plane, as the top-down camera sees it.</summary>
+    public static void mouseAt(float x, float z) { Input.mousePosition = new Vector3(640 + x * 72, 360 + z * 72, 0); }
+
+    public static void click(float x, float z, int button = 0)
+    {
+        mouseAt(x, z);
+        frames(1);
+        Input.Set(button, true);
+        frames(1);
+        Input.Set(button, false);
+        frames(1);
+    }
+
+    /// <summary>Clicks a UI button as the event system does, so a disabled button does nothing.</summary>
+    public static void press(Component button) { button.GetComponent<Button>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null)); }
+
+    /// <summary>Presses the piece's tab and its button in the palette, unless the piece is already selected.</summary>
+    public static void select(this EditorScene e, string name, bool flipped = false)
+    {
+        var p = piece(name);
+        if (e.input.SelectedPiece == p) return;
+        press(e.tabs.GetComponentsInChildren<LevelEditor.PieceTabUI>().First(t => t.type == p.type));
+        press(e.buttons.GetComponentsInChildren<LevelEditor.PieceButtonUI>().First(b => b.piece == p && b.flipped == flipped));
+    }
+
+    /// <summary>Selects a piece and clicks it into place (a little inside the grid cell at x, z).</summary>
+    public static LevelEditor.PieceInstance place(this EditorScene e, string name, float x, float z)
+    {
+        e.select(name);
+        click(x + 0.1f, z + 0.1f);
+        return e.level.placedPieces.LastOrDefault();
+    }
+    #endregion
 }

@@ -76,7 +76,8 @@ namespace LevelEditor {
             var allPaths = IO.getFilePaths();
             if (allPaths.Length == 0) return 0;
 
-            var autosavePaths = allPaths.Where(path => path.StartsWith(autosaveFileNamePrefix)).ToArray();
+            // The persistent file has no slot number and is left out.
+            var autosavePaths = allPaths.Where(path => path.StartsWith(autosaveFileNamePrefix) && path != autosaveFileNamePrefix).ToArray();
 
             var newest = IO.getNewestFromPaths(autosavePaths);
             if (newest == null) return 0;

@@ -230,7 +230,7 @@ namespace LevelEditor {
                 levelControl.gameObject.SetActive(true);
 
                 var audioHandler = levelControl.GetComponentInChildren<AudioHandler>();
-                audioHandler.playMusic(level.theme.music,loop: true);
+                audioHandler.playMusic(level.theme.music,looping: true);
                 // If no object is tagged Music this returns early, and onPlayModeChange is not
                 // raised for entering play mode.
                 var musics = GameObject.FindGameObjectsWithTag("Music");

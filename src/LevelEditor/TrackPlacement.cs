@@ -137,8 +137,8 @@ namespace LevelEditor
                 return true;
             }
             var length1 = trackLength(piece);
-            // Any negative rotation is treated as the rotated axis.
-            var rotatedAxis = rotation < 0.0f ? true : false;
+            // Turned by 90 or 270 degrees, the track runs along the x axis.
+            var rotatedAxis = rotation % 180.0f != 0.0f;
             var tuples = tracksManager.tuples
                 .Where(x => x.editorInstance.gameObject.GetComponent<StraightTrack>() != null)
                 .Select(x => x.editorInstance);

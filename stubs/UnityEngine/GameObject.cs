@@ -86,6 +86,8 @@ namespace UnityEngine
                 return rt;
             }
             var c = AddComponentRaw(type);
+            // An added MeshCollider takes the mesh of the object's MeshFilter, as the engine does.
+            if (c is MeshCollider && GetComponent<MeshFilter>() != null) ((MeshCollider)c).sharedMesh = GetComponent<MeshFilter>().sharedMesh;
             PlayerLoop.Sync(c);
             return c;
         }

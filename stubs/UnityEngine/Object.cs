@@ -110,7 +110,7 @@ namespace UnityEngine
             }
             place?.Invoke(root.transform);
             root.SetSceneRecursive(parent != null ? parent.gameObject.scene : SceneManagement.SceneManager.GetActiveScene());
-            foreach (var p in pairs) p.Value.pendingAwake = true;
+            foreach (var p in pairs) { p.Value.pendingAwake = true; p.Value.activeSelfRaw = p.Key.activeSelf; }
             root.Activate();
             return original is GameObject ? (Object)root : (Object)map[original];
         }
@@ -121,7 +121,8 @@ namespace UnityEngine
         internal static GameObject CopyHierarchy(GameObject src, Dictionary<object, object> map, List<KeyValuePair<GameObject, GameObject>> pairs)
         {
             var go = src.transform is RectTransform ? new GameObject(src.name, typeof(RectTransform)) : new GameObject(src.name);
-            go.tag = src.tag; go.layer = src.layer; go.activeSelfRaw = src.activeSelf;
+            // Inactive until every copy holds its fields, so no Awake runs on a half-made copy.
+            go.tag = src.tag; go.layer = src.layer; go.activeSelfRaw = false;
             map[src] = go;
             pairs.Add(new KeyValuePair<GameObject, GameObject>(src, go));
             foreach (var c in src.components)

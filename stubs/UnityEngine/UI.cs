@@ -96,6 +96,7 @@ namespace UnityEngine.EventSystems
 
 namespace UnityEngine.UI
 {
+    [RequireComponent(typeof(RectTransform))]
     public class Graphic : UIBehaviour
     {
         public Color color = Color.white;
