@@ -7,6 +7,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using LevelEditor;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -70,23 +71,23 @@ public static class Game
     /// <summary>The objects of the "Editor" scene that the issue 5 tests read and drive.</summary>
     public sealed class EditorScene
     {
-        public LevelEditor.EditorController controller;
-        public LevelEditor.EditorInput input;
-        public LevelEditor.LevelEditorUI ui;
-        public LevelEditor.AutoSave autoSave;
-        public LevelEditor.EditorTracksManager tracks;
-        public LevelEditor.PropertiesPanelUI properties;
-        public LevelEditor.SavePanelUI save;
-        public LevelEditor.StationEditUI station;
+        public EditorController controller;
+        public EditorInput input;
+        public LevelEditorUI ui;
+        public AutoSave autoSave;
+        public EditorTracksManager tracks;
+        public PropertiesPanelUI properties;
+        public SavePanelUI save;
+        public StationEditUI station;
         public GameObject toolbar, indicators, tabs;
         public Transform buttons;
         public MouseoverTextUI mouseover;
-        public LevelEditor.CustomLevel level { get { return controller.level; } }
+        public CustomLevel level { get { return controller.level; } }
     }
 
-    public static LevelEditor.Piece[] pieces;
-    public static LevelEditor.PieceBundle[] themes;
-    public static LevelEditor.Piece piece(string name) { return pieces.First(p => p.name == name); }
+    public static Piece[] pieces;
+    public static PieceBundle[] themes;
+    public static Piece piece(string name) { return pieces.First(p => p.name == name); }
 
     /// <summary>Adds a component (or takes the one RequireComponent added) and sets fields from name, value pairs.</summary>
     public static T add<T>(this GameObject go, params object[] fields) where T : Component
@@ -157,16 +158,16 @@ public static class Game
         return root;
     }
 
-    static LevelEditor.Piece newPiece(string name, LevelEditor.PieceType type, int theme, GameObject prefab, GameObject substitute = null, bool snap = true)
+    static Piece newPiece(string name, PieceType type, int theme, GameObject prefab, GameObject substitute = null, bool snap = true)
     {
-        var p = ScriptableObject.CreateInstance<LevelEditor.Piece>();
+        var p = ScriptableObject.CreateInstance<Piece>();
         p.name = p.editorName = name;
         p.type = type;
         p.pieceBundle = themes[theme];
         p.prefab = prefab;
         p.editorSubstitute = substitute;
         p.snap = snap;
-        p.symmetrical = type == LevelEditor.PieceType.road || name == "Track - Straight";
+        p.symmetrical = type == PieceType.road || name == "Track - Straight";
         p.thumbnail = new Texture2D(64, 64);
         return p;
     }
@@ -176,7 +177,7 @@ public static class Game
     {
         themes = new[] { "grass", "winter", "desert" }.Select(id =>
         {
-            var theme = ScriptableObject.CreateInstance<LevelEditor.PieceBundle>();
+            var theme = ScriptableObject.CreateInstance<PieceBundle>();
             theme.id = theme.name = id;
             theme.island = node(id + " island");
             theme.music = new AudioClip { name = id + " music" };
@@ -185,11 +186,11 @@ public static class Game
         var straight = new[] { new Vector3(0, 0, -0.5f), Vector3.zero, new Vector3(0, 0, 0.5f) };
         var turn = new[] { new Vector3(0, 0, -0.5f), new Vector3(0.146f, 0, -0.146f), new Vector3(0.5f, 0, 0) };
         var straightTrack = track(null, "Track straight", "Rail", Vector3.forward, straight);
-        straightTrack.add<LevelEditor.StraightTrack>();
+        straightTrack.add<StraightTrack>();
         var trackSwitch = node("Track switch");
         track(trackSwitch.transform, "Straight", "Rail", Vector3.forward, straight);
         track(trackSwitch.transform, "Turn", "Rail", Vector3.right, turn);
-        trackSwitch.add<LevelEditor.EditorSwitchPiece>();
+        trackSwitch.add<EditorSwitchPiece>();
         trackSwitch.add<TrackSwitch>("fromConnector", connector(trackSwitch.transform, "From", straight[0], Vector3.back, false),
             "toConnector", connector(trackSwitch.transform, "To", straight[0], Vector3.forward, false),
             "arrows", new[] { box(trackSwitch, new Vector3(0, 0, 0.3f), Vector3.one * 0.1f), box(trackSwitch, new Vector3(0.3f, 0, 0), Vector3.one * 0.1f) });
@@ -205,14 +206,14 @@ public static class Game
         var snowman = node("Snowman");
         box(snowman, Vector3.zero, Vector3.one * 0.3f);
         pieces = new[] {
-            newPiece("Track - Straight", LevelEditor.PieceType.track, 0, straightTrack),
-            newPiece("Track - Turn", LevelEditor.PieceType.track, 0, track(null, "Track turn", "Rail", Vector3.right, turn)),
-            newPiece("Track - Switch", LevelEditor.PieceType.trackSwitch, 0, trackSwitch),
-            newPiece("Station", LevelEditor.PieceType.station, 0, station, stationModel),
-            newPiece("Train", LevelEditor.PieceType.train, 0, train, trainModel, false),
-            newPiece("Road", LevelEditor.PieceType.road, 0, track(null, "Road straight", "Road", Vector3.forward, straight)),
-            newPiece("Car", LevelEditor.PieceType.car, 0, car, carModel, false),
-            newPiece("Snowman", LevelEditor.PieceType.decoration, 1, snowman),
+            newPiece("Track - Straight", PieceType.track, 0, straightTrack),
+            newPiece("Track - Turn", PieceType.track, 0, track(null, "Track turn", "Rail", Vector3.right, turn)),
+            newPiece("Track - Switch", PieceType.trackSwitch, 0, trackSwitch),
+            newPiece("Station", PieceType.station, 0, station, stationModel),
+            newPiece("Train", PieceType.train, 0, train, trainModel, false),
+            newPiece("Road", PieceType.road, 0, track(null, "Road straight", "Road", Vector3.forward, straight)),
+            newPiece("Car", PieceType.car, 0, car, carModel, false),
+            newPiece("Snowman", PieceType.decoration, 1, snowman),
         };
     }
 
@@ -224,7 +225,7 @@ public static class Game
 
     static AudioSourceVolume volume(GameObject go) { return go.add<AudioSourceVolume>("audioSource", go.add<AudioSource>(), "curve", AnimationCurve.Linear(0, 0, 1, 1)); }
 
-    static Fade fade(GameObject parent, string name = "Fade") { return node(name, parent.transform).add<Fade>(); }
+    static Fade fade(GameObject parent) { return node("Fade", parent.transform).add<Fade>(); }
 
     /// <summary>A pop that plays when its object is enabled and disables it after popping out.</summary>
     static Pop pop(GameObject go) { return go.add<Pop>("trigger", 2, "onPop", new UnityEngine.Events.UnityEvent(), "curve", AnimationCurve.Linear(0, 0, 1, 1), "inverseCurve", AnimationCurve.Linear(0, 1, 1, 0)); }
@@ -236,52 +237,45 @@ public static class Game
         var canvas = node("Game canvas", root.transform);
         var music = node("Music", canvas.transform);
         music.tag = "Music";
-        var ambience = node("Ambience", canvas.transform);
-        var clock = node("Clock", canvas.transform);
+        var clock = node("Clock", canvas.transform).add<Clock>();
+        var number = label(canvas);
         var intro = node("Intro", canvas.transform, false);
         var darkener = fade(intro);
         darkener.gameObject.add<Image>();
+        var sound = volume(music);
         var move = node("Stats", intro.transform);
-        var ui = canvas.add<GameCanvas>("audioHandler", canvas.add<AudioHandler>("musicPlayer", music.add<AudioSource>(), "ambiencePlayer", ambience.add<AudioSource>(),
-                "musicVolume", volume(music), "ambienceVolume", volume(ambience)),
-            "coinsGained", label(canvas), "coinsTotal", label(canvas), "passengersTransported", label(canvas), "passengersTotal", label(canvas),
-            "stats", canvas.add<StatsPanel>("timeLeft", label(canvas), "secondsLabel", canvas.add<Text>(), "clock", clock.add<ClockParent>("greenClock",
-                node("Green", clock.transform).add<Clock>(), "yellowClock", node("Yellow", clock.transform).add<Clock>(), "redClock", node("Red", clock.transform).add<Clock>())),
+        var ui = canvas.add<GameCanvas>("audioHandler", canvas.add<AudioHandler>("musicPlayer", music.add<AudioSource>(), "ambiencePlayer", music.add<AudioSource>(),
+                "musicVolume", sound, "ambienceVolume", sound),
+            "coinsGained", number, "coinsTotal", number, "passengersTransported", number, "passengersTotal", number, "stats", canvas.add<StatsPanel>("timeLeft", number,
+                "secondsLabel", canvas.add<Text>(), "clock", clock.gameObject.add<ClockParent>("greenClock", clock, "yellowClock", clock, "redClock", clock)),
             "introScreen", intro.add<GameIntroScreen>("statsTarget", move.add<RectTransform>(), "statsOriginalPosition", move.transform, "darkener", darkener,
-                "statsMove", move.add<PanelMove>("rect", move.transform, "curve", AnimationCurve.Linear(0, 0, 1, 1)), "fade", fade(intro), "levelName", node("Name", intro.transform).add<Text>()),
+                "statsMove", move.add<PanelMove>("rect", move.transform, "curve", AnimationCurve.Linear(0, 0, 1, 1)), "fade", darkener, "levelName", node("Name", intro.transform).add<Text>()),
             "pauseScreen", node("Pause", canvas.transform, false).add<GamePauseScreen>("levelName", canvas.GetComponent<Text>()),
             "gameOverScreen", node("Game over", canvas.transform, false).add<GameOverScreen>(), "winScreen", node("Win", canvas.transform, false).add<GameWinScreen>());
         return root.add<LevelController>("ui", ui, "levelEditorMode", true);
     }
 
-    static LevelEditor.PieceTabUI tab(GameObject parent, LevelEditor.PieceType type)
+    static PieceTabUI tab(GameObject parent, PieceType type)
     {
         var go = node(type.ToString(), parent.transform);
         go.add<Button>();
-        return go.add<LevelEditor.PieceTabUI>("background", go.add<Image>(), "text", node("Text", go.transform).add<Text>(), "type", type);
+        return go.add<PieceTabUI>("background", go.add<Image>(), "text", node("Text", go.transform).add<Text>(), "type", type);
     }
 
-    static LevelEditor.ThemeButtonUI themeButton(GameObject parent, int theme)
+    static ThemeButtonUI themeButton(GameObject parent, int theme)
     {
         var go = node("Theme", parent.transform);
-        return go.add<LevelEditor.ThemeButtonUI>("_theme", themes[theme], "_button", go.add<Button>(), "img", go.add<Image>(),
+        return go.add<ThemeButtonUI>("_theme", themes[theme], "_button", go.add<Button>(), "img", go.add<Image>(),
             "lockedOverlay", node("Locked", go.transform, false).add<Image>(), "lockedChest", node("Chest", go.transform).add<Image>());
     }
 
     static InputField field(GameObject parent) { return node("Field", parent.transform).add<InputField>(); }
 
-    static Button button(GameObject parent)
-    {
-        var go = node("Button", parent.transform);
-        go.add<Image>();
-        return go.add<Button>();
-    }
-
     /// <summary>
-    /// What the "Editor" scene holds: camera rig, event system, EditorController with the tracks
-    /// manager, placements, autosave, themes and pieces, EditorInput, and the editor UI with its panels.
+    /// Builds what the "Editor" scene holds (camera rig, event system, EditorController with the tracks
+    /// manager, placements, autosave, themes and pieces, EditorInput, the editor UI and its panels) and runs its first frame.
     /// </summary>
-    public static EditorScene editor()
+    public static EditorScene editor(int autosaveInterval = 300)
     {
         if (pieces == null) buildPieces();
         Data.data().unlockPieceBundle(themes[0]);
@@ -302,25 +296,25 @@ public static class Game
         plane.add<BoxCollider>("size", new Vector3(200, 0, 200));
 
         var go = node("Editor", root.transform);
-        e.tracks = go.add<LevelEditor.EditorTracksManager>();
-        e.autoSave = go.add<LevelEditor.AutoSave>();
-        var list = ScriptableObject.CreateInstance<LevelEditor.PieceList>();
+        e.tracks = go.add<EditorTracksManager>();
+        e.autoSave = go.add<AutoSave>("autosaveInterval", autosaveInterval);
+        var list = ScriptableObject.CreateInstance<PieceList>();
         list.pieces = pieces;
-        go.add<LevelEditor.Pieces>("pieceList", list);
-        go.add<LevelEditor.Themes>("bundles", themes);
-        go.add<LevelEditor.TrainModelConnector>("tracksManager", e.tracks);
+        go.add<Pieces>("pieceList", list);
+        go.add<Themes>("bundles", themes);
+        go.add<TrainModelConnector>("tracksManager", e.tracks);
         e.indicators = node("Indicators", root.transform);
-        e.indicators.add<LevelEditor.DisconnectedTrackDetector>("tracksManager", e.tracks, "disconnectedRailIndicatorPrefab", node("Rail end"), "disconnectedRoadIndicatorPrefab", node("Road end"));
+        e.indicators.add<DisconnectedTrackDetector>("tracksManager", e.tracks, "disconnectedRailIndicatorPrefab", node("Rail end"), "disconnectedRoadIndicatorPrefab", node("Road end"));
 
         var input = node("Input", root.transform);
-        e.input = input.add<LevelEditor.EditorInput>("trackPlacement", go.add<LevelEditor.TrackPlacement>("tracksManager", e.tracks),
-            "trainPlacement", go.add<LevelEditor.TrainPlacement>("tracksManager", e.tracks), "carPlacement", go.add<LevelEditor.CarPlacement>("tracksManager", e.tracks),
-            "inputHandler", inputHandler, "interactionManager", input.add<LevelEditor.InteractionManager>(), "mouse", input.add<LevelEditor.EditorMouse>("camera", cam.GetComponent<Camera>()),
-            "outline", input.add<LevelEditor.EditorOutline>("outlineEffect", outlineEffect), "cursor", input.add<LevelEditor.EditorCursor>("bulldozerPrefab", node("Bulldozer")));
-        Game.set(input.GetComponent<LevelEditor.EditorCursor>(), "outline", input.GetComponent<LevelEditor.EditorOutline>());
+        e.input = input.add<EditorInput>("trackPlacement", go.add<TrackPlacement>("tracksManager", e.tracks),
+            "trainPlacement", go.add<TrainPlacement>("tracksManager", e.tracks), "carPlacement", go.add<CarPlacement>("tracksManager", e.tracks),
+            "inputHandler", inputHandler, "interactionManager", input.add<InteractionManager>(), "mouse", input.add<EditorMouse>("camera", cam.GetComponent<Camera>()),
+            "outline", input.add<EditorOutline>("outlineEffect", outlineEffect), "cursor", input.add<EditorCursor>("bulldozerPrefab", node("Bulldozer")));
+        set(input.GetComponent<EditorCursor>(), "outline", input.GetComponent<EditorOutline>());
 
         var canvas = node("Canvas", root.transform);
-        var darken = fade(canvas, "Darken");
+        var darken = fade(canvas);
         e.toolbar = node("Toolbar", canvas.transform);
         e.buttons = node("Pieces", e.toolbar.transform).transform;
         e.tabs = node("Tabs", e.toolbar.transform);
@@ -328,32 +322,33 @@ public static class Game
         e.mouseover = mouseover.add<MouseoverTextUI>("label", mouseover.add<Text>());
         var panel = node("Properties", canvas.transform, false);
         pop(panel);
-        e.properties = panel.add<LevelEditor.PropertiesPanelUI>("levelNameField", field(panel), "passengerGoalField", field(panel), "timeLimitField", field(panel),
+        e.properties = panel.add<PropertiesPanelUI>("levelNameField", field(panel), "passengerGoalField", field(panel), "timeLimitField", field(panel),
             "themeButtons", new[] { themeButton(panel, 0), themeButton(panel, 1), themeButton(panel, 2) }, "darken", darken);
         panel = node("Save", canvas.transform, false);
         pop(panel);
-        e.save = panel.add<LevelEditor.SavePanelUI>("resultText", panel.add<Text>(), "inputField", field(panel), "darken", darken);
+        e.save = panel.add<SavePanelUI>("resultText", panel.add<Text>(), "inputField", field(panel), "darken", darken);
         panel = node("Station edit", canvas.transform, false);
         panel.add<RectTransform>();
         pop(panel);
-        e.station = panel.add<LevelEditor.StationEditUI>();
-        foreach (var name in new[] { "stationButton1", "stationButton2", "stationButton3", "stationButton4", "passengerButton1", "passengerButton2", "passengerButton3", "passengerButton4" })
-            Game.set(e.station, name, button(panel));
-        input.add<LevelEditor.InteractionManager>("stationEditUI", e.station);
+        e.station = panel.add<StationEditUI>();
+        foreach (var name in new[] { "station", "passenger" })
+            for (int i = 1; i < 5; i++) set(e.station, name + "Button" + i, node("Button", panel.transform).add<Image>().gameObject.add<Button>());
+        input.add<InteractionManager>("stationEditUI", e.station);
 
         var pieceButton = node("Piece button");
-        pieceButton.add<LevelEditor.PieceButtonUI>("_button", pieceButton.add<Button>(), "background", pieceButton.add<Image>(), "thumbnail", node("Thumbnail", pieceButton.transform).add<Image>(),
+        pieceButton.add<PieceButtonUI>("_button", pieceButton.add<Button>(), "background", pieceButton.add<Image>(), "thumbnail", node("Thumbnail", pieceButton.transform).add<Image>(),
             "lockedOverlay", node("Locked", pieceButton.transform, false).add<Image>(), "lockedChest", node("Chest", pieceButton.transform).add<Image>(), "mouseoverText", pieceButton.add<MouseoverText>());
-        e.ui = canvas.add<LevelEditor.LevelEditorUI>("pieceButtonPrefab", pieceButton.GetComponent<LevelEditor.PieceButtonUI>(), "pieceButtonParent", e.buttons, "mouseoverTextUI", e.mouseover,
-            "tabs", Enum.GetValues(typeof(LevelEditor.PieceType)).Cast<LevelEditor.PieceType>().Select(type => tab(e.tabs, type)).ToArray(),
+        e.ui = canvas.add<LevelEditorUI>("pieceButtonPrefab", pieceButton.GetComponent<PieceButtonUI>(), "pieceButtonParent", e.buttons, "mouseoverTextUI", e.mouseover,
+            "tabs", Enum.GetValues(typeof(PieceType)).Cast<PieceType>().Select(type => tab(e.tabs, type)).ToArray(),
             "toolbar", e.toolbar, "propertiesPanel", e.properties, "savePanel", e.save);
 
         var audio = node("Editor audio", go.transform);
-        e.controller = go.add<LevelEditor.EditorController>("levelControlPrefab", levelControllerPrefab(), "editorUI", e.ui, "input", e.input, "tracksManager", e.tracks,
-            "editorAudio", audio.add<LevelEditor.EditorAudio>("audioSource", audio.add<AudioSource>()), "editorParticles", go.add<LevelEditor.EditorParticles>("buildParticlesPrefab", node("Build"), "demolishParticlesPrefab", node("Demolish")),
+        e.controller = go.add<EditorController>("levelControlPrefab", levelControllerPrefab(), "editorUI", e.ui, "input", e.input, "tracksManager", e.tracks,
+            "editorAudio", audio.add<EditorAudio>("audioSource", audio.add<AudioSource>()), "editorParticles", go.add<EditorParticles>("buildParticlesPrefab", node("Build"), "demolishParticlesPrefab", node("Demolish")),
             "autoSave", e.autoSave, "inputHandler", inputHandler, "outlineUnderCursor", cam.add<OutlineObjectUnderCursor>(), "cameraHandler", cam.add<CameraHandler>());
-        foreach (var removed in new[] { input, e.toolbar, e.indicators }) removed.add<LevelEditor.RemoveInPlayMode>("editor", e.controller);
+        foreach (var removed in new[] { input, e.toolbar, e.indicators }) removed.add<RemoveInPlayMode>("editor", e.controller);
         root.SetActive(true);
+        frames(1);
         return e;
     }
 
@@ -371,10 +366,7 @@ public static class Game
     public static void click(float x, float z, int button = 0)
     {
         mouseAt(x, z);
-        frames(1);
-        Input.Set(button, true);
-        frames(1);
-        Input.Set(button, false);
+        foreach (var pressed in new[] { true, false }) { frames(1); Input.Set(button, pressed); }
         frames(1);
     }
 
@@ -386,12 +378,12 @@ public static class Game
     {
         var p = piece(name);
         if (e.input.SelectedPiece == p) return;
-        press(e.tabs.GetComponentsInChildren<LevelEditor.PieceTabUI>().First(t => t.type == p.type));
-        press(e.buttons.GetComponentsInChildren<LevelEditor.PieceButtonUI>().First(b => b.piece == p && b.flipped == flipped));
+        press(e.tabs.GetComponentsInChildren<PieceTabUI>().First(t => t.type == p.type));
+        press(e.buttons.GetComponentsInChildren<PieceButtonUI>().First(b => b.piece == p && b.flipped == flipped));
     }
 
     /// <summary>Selects a piece and clicks it into place (a little inside the grid cell at x, z).</summary>
-    public static LevelEditor.PieceInstance place(this EditorScene e, string name, float x, float z)
+    public static PieceInstance place(this EditorScene e, string name, float x, float z)
     {
         e.select(name);
         click(x + 0.1f, z + 0.1f);

@@ -1,5 +1,5 @@
 // Stand-in for Unity's player loop: the frame the host runs with Application.RunFrame, with
-// Start, triggers, Update, coroutines, Invoke timers, LateUpdate, end of frame, destroys and
+// Start, triggers, Update, coroutines, Invoke timers, LateUpdate, destroys, end of frame and
 // scene loads in the engine's order; and Time, coroutines and their yield instructions.
 using System;
 using System.Collections;
@@ -121,8 +121,8 @@ namespace UnityEngine
                 else if (!t.owner) invokes.Remove(t);
             }
             foreach (var b in Behaviours()) if (b.running && b.started) Send(b, "LateUpdate");
-            ResumeCoroutines(true);
 
+            // Objects are destroyed before rendering, so before the end-of-frame resumptions.
             foreach (var d in delayedDestroys.ToArray())
                 if (d.Key <= Time.time) { delayedDestroys.Remove(d); Object.Destroy(d.Value); }
             while (pendingDestroys.Count > 0)
@@ -131,6 +131,7 @@ namespace UnityEngine
                 pendingDestroys.Clear();
                 foreach (var o in batch) DestroyNow(o);
             }
+            ResumeCoroutines(true);
             if (pendingScene != null) SceneManagement.SceneManager.Load();
         }
 
