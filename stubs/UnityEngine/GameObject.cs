@@ -87,6 +87,8 @@ namespace UnityEngine
             }
             var c = AddComponentRaw(type);
             Copier.InitSerialized(c);
+            // An added MeshCollider takes the mesh of the object's MeshFilter, as the engine does.
+            if (c is MeshCollider && GetComponent<MeshFilter>() != null) ((MeshCollider)c).sharedMesh = GetComponent<MeshFilter>().sharedMesh;
             PlayerLoop.Sync(c);
             return c;
         }
