@@ -69,7 +69,7 @@ public static class Game
     }
 
     #region Issue 6
-    static readonly AnimationCurve line = AnimationCurve.Linear(0, 0, 1, 1);
+    static readonly AnimationCurve linear = AnimationCurve.Linear(0, 0, 1, 1);
 
     public static T get<T>(object target, string field) { return (T)get(target, field); }
 
@@ -157,8 +157,8 @@ public static class Game
             var train = track.train = part<DepotTrain>("Train", true, track.transform);
             train.id = info.id; train.title = info.title; train.country = info.country; train.year = info.year;
             train.gameObject.AddComponent<AudioSource>().clip = new AudioClip { name = "horn", length = 1 };
-            setAll(train.GetComponent<TrainSelect>(), "curve", line, "size", 0.2f, "duration", 0.3f);
-            setAll(train.GetComponent<TrainAppear>(), "curve", line, "inverseCurve", line);
+            setAll(train.GetComponent<TrainSelect>(), "curve", linear, "size", 0.2f, "duration", 0.3f);
+            setAll(train.GetComponent<TrainAppear>(), "curve", linear, "inverseCurve", linear);
             train.GetComponent<TrainAppear>().distance = 2;
             train.GetComponent<TrainAppear>().duration = 0.5f;
             var pick = part<PickTrain>("Pick", true, train.transform).gameObject;
@@ -167,7 +167,7 @@ public static class Game
             setAll(track, "closedDoor", child("Closed door", track.transform), "openDoor", child("Open door", track.transform));
         }
         var panel = part<DepotTrainInfo>("Train info", false);
-        setAll(panel.gameObject.AddComponent<Pop>(), "curve", line, "onPop", new UnityEngine.Events.UnityEvent());
+        setAll(panel.gameObject.AddComponent<Pop>(), "curve", linear, "onPop", new UnityEngine.Events.UnityEvent());
         setAll(panel, "title", part<UnityEngine.UI.Text>("Title", true, panel.transform), "country", part<UnityEngine.UI.Text>("Country", true, panel.transform),
             "year", part<UnityEngine.UI.Text>("Year", true, panel.transform), "countryFlag", part<UnityEngine.UI.Image>("Flag", true, panel.transform));
         var fade = part<Fade>("Fade", false);
@@ -197,7 +197,7 @@ public static class Game
         coinsWagon.gameObject.AddComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezePositionZ | RigidbodyConstraints.FreezeRotation;
         var count = label<GiftCoinsLabel>("Count", false);
         count.countTo = 1000;
-        set(count, "countCurve", line);
+        set(count, "countCurve", linear);
         var coins = new GameObject("Coins");
         coins.SetActive(false);
         var gift = part<GiftSceneControl>("Gift scene");
@@ -730,8 +730,6 @@ public static class Game
         frames(1);
     }
 
-    /// <summary>Clicks a UI button as the event system does, so a disabled button does nothing.</summary>
-    public static void press(Component button) { button.GetComponent<Button>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null)); }
 
     /// <summary>Presses the piece's tab and its button in the palette, unless the piece is already selected.</summary>
     public static void select(this EditorScene e, string name, bool flipped = false)
