@@ -12,7 +12,7 @@ public sealed class Bird : MonoBehaviour
 	private void Awake()
 	{
 		child = transform.GetChild(0);
-		transform.Rotate(new Vector3(0f, Random.Range(0f, 360f)), 0f);
+		transform.Rotate(new Vector3(0f, Random.Range(0f, 360f), 0f));
 	}
 
     private void Update()

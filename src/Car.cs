@@ -169,6 +169,22 @@ public class Car : Train {
     }
 
     /// <summary>
+    /// Entering the span of a waitpoint while one of its lookouts holds a car makes the car wait.
+    /// </summary>
+    protected override void locationPointUpdated()
+    {
+        foreach (var waitpoint in FindObjectsOfType<LookoutWaitpoint>())
+        {
+            if (waitpoint.fromPoint == fromPoint && waitpoint.toPoint == toPoint && waitpoint.lookouts.Any(lookout => lookout.objectsInside.Count > 0))
+            {
+                currentWaitpoint = waitpoint;
+                stops.Add("waiting");
+                stopsUpdated();
+            }
+        }
+    }
+
+    /// <summary>
     /// Draws a line to the road that classic mode would attach to.
     /// </summary>
     [ExecuteInEditMode]

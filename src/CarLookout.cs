@@ -33,9 +33,8 @@ public class CarLookout : MonoBehaviour
 		if (car != null && objectsInside.Contains(car))
 		{
 			objectsInside.Remove(car);
-			// The stop is cleared only when the last car leaves, and only under the name of that
-			// last car.
-			if (objectsInside.Count == 0)
+			// The stop is cleared once no car of that name is left inside.
+			if (!objectsInside.Exists(inside => inside.name == car.name))
 			{
 				Car myCar = transform.parent.GetComponent<Car>();
 				myCar.stops.Remove(car.name);

@@ -108,7 +108,7 @@ public sealed class LevelController : MonoBehaviour
 		{
             // Only trains listen for crashes here; cars are paused, but no crash listener is added
             // for them.
-            train.onCrash.AddListener(didCrash);
+            train.onCrash.AddListener(pivot => didCrash(train, pivot));
         }
 
 		if(followTrain != null)
@@ -234,19 +234,8 @@ public sealed class LevelController : MonoBehaviour
         }
     }
 
-    public void didCrash(Transform parent)
+    public void didCrash(Train train, Transform parent)
     {
-        //Find the train
-        Train train = parent.GetComponentInParent<Train>();
-
-        // Cars are found through the parent's children, because the crash transform is not under
-        // the Train itself.
-        if(train == null)
-        {
-            //Car
-            train = parent.parent?.GetComponentInChildren<Train>();
-        }
-
         //Count the passengers that die
         int passangers = 0;
 

@@ -96,13 +96,13 @@ public class Station : MonoBehaviour {
 		if( people.Count >= capacity )
 			return;
 
-		Person pers = ((GameObject)Instantiate(personPrefab)).GetComponent<Person>();
-		pers.transform.parent = transform;
-
 		//no type in station prefab
 		if (generatedPeopleTypes.Count () == 0) {
 			return;
 		}
+
+		Person pers = ((GameObject)Instantiate(personPrefab)).GetComponent<Person>();
+		pers.transform.parent = transform;
 
 		pers.setType(generatedPeopleTypes [UnityEngine.Random.Range (0, generatedPeopleTypes.Count ())]);
 		pers.transform.position = transform.position;

@@ -292,7 +292,7 @@ public class Wagon : MonoBehaviour
 
 	public virtual void OnTriggerEnter(Collider other) {
 		int layer = other.gameObject.layer;
-		if ((layer & interactableLayer) > 0) return;
+		if (layer == interactableLayer) return;
 
 		Wagon w = other.gameObject.GetComponent<Wagon>();
 		if (w == null) return;

@@ -227,7 +227,7 @@ namespace UnityEngine
             get
             {
                 Vector3 f = this * Vector3.forward, u = this * Vector3.up, r = this * Vector3.right;
-                float ex = Mathf.Asin(-f.y) * Mathf.Rad2Deg, ey, ez;
+                float ex = Mathf.Asin(Mathf.Clamp(-f.y, -1f, 1f)) * Mathf.Rad2Deg, ey, ez;
                 if (Mathf.Abs(f.y) < 0.9999f)
                 {
                     ey = Mathf.Atan2(f.x, f.z) * Mathf.Rad2Deg;
