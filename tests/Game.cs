@@ -65,7 +65,6 @@ public static class Game
     }
 
     #region Issue 3
-    /// <summary>What a level's scene holds, as <see cref="level"/> builds it.</summary>
     public sealed class LevelScene
     {
         public Transform root;
@@ -80,20 +79,18 @@ public static class Game
     static GameObject person, coin, explosion;
 
     /// <summary>
-    /// A level scene of grasslands level 1, built inactive so a test can add to it before <see cref="play"/>:
-    /// straight tracks of 4 units along z from 0, a stopped train with a wagon heading +z from z 3.5, a
-    /// destination station (type 1, spawning no one) beside z 10, a LevelController with its GameCanvas,
-    /// a main camera looking down with InputHandler and CameraHandler, an EventSystem.
+    /// The scene of grasslands level 1, built inactive for a test to add to before <see cref="play"/>: tracks of
+    /// 4 units along z from 0, a stopped train with a wagon heading +z from z 3.5, a station of type 1 spawning
+    /// no one beside z 10, a LevelController with its GameCanvas, a main camera looking down, an EventSystem.
     /// </summary>
     public static LevelScene level(int pieces = 6, int timeLimit = 30)
     {
         Wagon.crashParent = null;
         if (!person)
         {
-            person = part(Host.assets(), "Person", Vector3.zero, typeof(MeshRenderer), typeof(BoxCollider), typeof(Person));
+            person = part(Host.assets(), "Person", Vector3.zero, typeof(MeshRenderer), typeof(Person));
             person.GetComponent<MeshRenderer>().sharedMaterials = materials("Person");
             person.GetComponent<Person>().materials = materials("Red", "Green", "Blue", "Yellow");
-            person.GetComponent<BoxCollider>().enabled = false;
             coin = part(Host.assets(), "Coin", Vector3.zero);
             explosion = part(Host.assets(), "Explosion", Vector3.zero);
         }
@@ -103,16 +100,14 @@ public static class Game
         scene.train = vehicle<Train>(scene.root, "Train", new Vector3(0, 0, 6));
         scene.train.wagon = scene.wagon = vehicle<Wagon>(scene.root, "Wagon", new Vector3(0, 0, 5));
         scene.station = station(scene.root, 10, 1);
-        var pivot = part(scene.root, "Camera pivot", new Vector3(0, 20, 0), typeof(DropIn3D));
-        wire(pivot.GetComponent<DropIn3D>());
-        var camera = part(pivot.transform, "Main Camera", Vector3.zero, typeof(Camera), typeof(InputHandler), typeof(CameraHandler));
+        var camera = add<Camera>(wire(add<DropIn3D>(scene.root, "Camera pivot", new Vector3(0, 20, 0))).transform, "Main Camera", Vector3.zero, typeof(InputHandler), typeof(CameraHandler));
         camera.tag = "MainCamera";
         camera.transform.rotation = Quaternion.Euler(90, 0, 0);
-        camera.GetComponent<Camera>().orthographic = true;
+        camera.orthographic = true;
         camera.GetComponent<InputHandler>().layer = 1 << LayerMask.NameToLayer("Interactable");
         part(scene.root, "EventSystem", Vector3.zero, typeof(UnityEngine.EventSystems.EventSystem));
         scene.canvas = canvas(scene.root);
-        scene.controller = part(scene.root, "Level Controller", Vector3.zero, typeof(LevelController)).GetComponent<LevelController>();
+        scene.controller = add<LevelController>(scene.root, "Level Controller", Vector3.zero);
         set(scene.controller, "ui", scene.canvas);
         set(scene.controller, "levelId", new LevelId(WorldId.grasslandsWorld, 1));
         set(scene.controller, "timeLimit", timeLimit);
@@ -120,7 +115,7 @@ public static class Game
         return scene;
     }
 
-    /// <summary>Loads the built scene: its objects wake, the controller gets what the scene holds, and the first frame runs.</summary>
+    /// <summary>Loads the scene: its objects wake, the controller finds what it holds, the first frame runs.</summary>
     public static void play(LevelScene scene)
     {
         scene.root.gameObject.SetActive(true);
@@ -128,7 +123,7 @@ public static class Game
         frames(1);
     }
 
-    /// <summary>A new object under the parent; its components wake when the parent is active.</summary>
+    /// <summary>A new object under the parent, its components awake if the parent is active, its sound with a clip.</summary>
     public static GameObject part(Transform parent, string name, Vector3 position, params Type[] components)
     {
         var part = new GameObject(name);
@@ -140,9 +135,23 @@ public static class Game
         return part;
     }
 
+    public static T add<T>(Transform parent, string name, Vector3 position, params Type[] components) where T : Component
+    {
+        return part(parent, name, position, components).AddComponent<T>();
+    }
+
+    /// <summary>A trigger box of the size with the components.</summary>
+    public static T trigger<T>(Transform parent, string name, Vector3 position, Vector3 size, params Type[] components) where T : Component
+    {
+        var box = add<BoxCollider>(parent, name, position, components);
+        box.isTrigger = true;
+        box.size = size;
+        return box.GetComponent<T>() ?? box.gameObject.AddComponent<T>();
+    }
+
     public static Material[] materials(params string[] names)
     {
-        return System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(names, name => new Material(Shader.Find("Standard")) { name = name }));
+        return Array.ConvertAll(names, name => new Material(Shader.Find("Standard")) { name = name });
     }
 
     /// <summary>A "Track straight x1" of 4 units: "Start" and "End" connectors, track points "Cube 01" and "Cube 02".</summary>
@@ -153,11 +162,11 @@ public static class Game
         piece.transform.rotation = rotation;
         for (int end = 0; end < 2; end++)
         {
-            var connector = part(piece.transform, end == 0 ? "Start" : "End", new Vector3(0, 0, end * 4 - 2), typeof(BoxCollider), typeof(TrackConnector));
-            connector.layer = LayerMask.NameToLayer("TrackConnectors");
-            connector.transform.localScale = Vector3.one * 0.2f;
-            connector.transform.localRotation = Quaternion.Euler(0, 180 - end * 180, 0);
-            part(piece.transform, "Cube 0" + (end + 1), new Vector3(0, 0, end * 3 - 1.5f), typeof(TrackPoint));
+            var connector = add<TrackConnector>(piece.transform, end == 0 ? "Start" : "End", new Vector3(0, 0, end * 4 - 2), typeof(BoxCollider)).transform;
+            connector.gameObject.layer = LayerMask.NameToLayer("TrackConnectors");
+            connector.localScale = Vector3.one * 0.2f;
+            connector.localRotation = Quaternion.Euler(0, 180 - end * 180, 0);
+            add<TrackPoint>(piece.transform, "Cube 0" + (end + 1), new Vector3(0, 0, end * 3 - 1.5f));
         }
         return piece.AddComponent<TrackPiece>();
     }
@@ -165,10 +174,7 @@ public static class Game
     /// <summary>A train, wagon or car of length 1: a trigger box, two seats, a mesh with its horn, a tap target.</summary>
     public static T vehicle<T>(Transform parent, string name, Vector3 position) where T : Wagon
     {
-        var vehicle = part(parent, name, position, typeof(BoxCollider), typeof(AudioSource), typeof(T)).GetComponent<T>();
-        var box = vehicle.GetComponent<BoxCollider>();
-        box.isTrigger = true;
-        box.size = Vector3.one * 0.8f;
+        var vehicle = trigger<T>(parent, name, position, Vector3.one * 0.8f, typeof(AudioSource));
         vehicle.length = 1;
         vehicle.seats = new System.Collections.Generic.List<GameObject> { part(vehicle.transform, "Seat", Vector3.zero, typeof(MeshRenderer)), part(vehicle.transform, "Seat", Vector3.zero, typeof(MeshRenderer)) };
         vehicle.brakeParticles = new ParticleSystem[0];
@@ -178,7 +184,7 @@ public static class Game
         vehicle.mesh = part(vehicle.meshes.transform, "Mesh", Vector3.zero, typeof(MeshRenderer), typeof(AudioSource), typeof(BoxCollider));
         vehicle.mesh.GetComponent<BoxCollider>().enabled = false;
         vehicle.explosionObject = explosion;
-        part(vehicle.transform, "Tap", Vector3.zero, typeof(BoxCollider), typeof(WagonInteract)).layer = LayerMask.NameToLayer("Interactable");
+        add<WagonInteract>(vehicle.transform, "Tap", Vector3.zero, typeof(BoxCollider)).gameObject.layer = LayerMask.NameToLayer("Interactable");
         if (vehicle is Train) typeof(Train).GetField("startEvent", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(vehicle, new TrainEvent());
         return vehicle;
     }
@@ -186,11 +192,8 @@ public static class Game
     /// <summary>A station beside the track at z, with its "At station cube" on the track.</summary>
     public static Station station(Transform parent, float z, int type, params int[] generates)
     {
-        var station = part(parent, "Station", new Vector3(2, 0, z), typeof(AudioSource), typeof(Station)).GetComponent<Station>();
-        var cube = part(station.transform, "At station cube", new Vector3(-2, 0, 0), typeof(BoxCollider));
-        cube.tag = "At station cube";
-        cube.GetComponent<BoxCollider>().isTrigger = true;
-        cube.GetComponent<BoxCollider>().size = Vector3.one * 0.5f;
+        var station = add<Station>(parent, "Station", new Vector3(2, 0, z), typeof(AudioSource));
+        trigger<Transform>(station.transform, "At station cube", new Vector3(-2, 0, 0), Vector3.one * 0.5f).tag = "At station cube";
         station.platforms = new[] { part(station.transform, "Platform", Vector3.zero).transform };
         station.stationMesh = part(station.transform, "Mesh", Vector3.zero, typeof(MeshRenderer));
         station.stationMesh.GetComponent<MeshRenderer>().sharedMaterials = materials("Variable");
@@ -202,13 +205,13 @@ public static class Game
         return station;
     }
 
-    /// <summary>A "Road straight" with its "Left" lane of points one unit apart along z; returns the lane.</summary>
+    /// <summary>A "Road straight" whose "Left" lane has points one unit apart along z; returns the lane.</summary>
     public static Transform road(Transform parent, Vector3 position, int points)
     {
         var road = part(parent, "Road straight", position);
         road.tag = "Road";
         var lane = part(road.transform, "Left", Vector3.zero).transform;
-        for (int i = 1; i <= points; i++) part(lane, "Cube " + i.ToString("00"), new Vector3(0, 0, i - 1), typeof(TrackPoint));
+        for (int i = 1; i <= points; i++) add<TrackPoint>(lane, "Cube " + i.ToString("00"), new Vector3(0, 0, i - 1));
         return lane;
     }
 
@@ -221,23 +224,18 @@ public static class Game
         return car;
     }
 
-    /// <summary>
-    /// The game's HUD: every screen, label, fade and sound wired as the prefab wires them, the screens
-    /// hidden, the clocks and the hat able to pop.
-    /// </summary>
+    /// <summary>The HUD wired as its prefab is, the screens hidden, the clocks and the hat able to pop.</summary>
     static GameCanvas canvas(Transform parent)
     {
-        var canvas = part(parent, "GameCanvas", Vector3.zero, typeof(Canvas), typeof(GameCanvas)).GetComponent<GameCanvas>();
-        var stats = wire(part(canvas.transform, "stats", Vector3.zero, typeof(StatsPanel)).GetComponent<StatsPanel>());
+        var canvas = add<GameCanvas>(parent, "GameCanvas", Vector3.zero, typeof(Canvas));
+        var stats = wire(add<StatsPanel>(canvas.transform, "stats", Vector3.zero));
         var clock = (ClockParent)get(stats, "clock");
         foreach (var hand in new[] { clock.greenClock, clock.yellowClock, clock.redClock }) wire(hand.gameObject.AddComponent<Pop>());
         set(canvas, "stats", stats);
         set(canvas, "clock", clock);
-        var win = part(canvas.transform, "winScreen", Vector3.zero, typeof(GameWinScreen)).GetComponent<GameWinScreen>();
-        var hat = part(win.transform, "hatImage", Vector3.zero, typeof(UnityEngine.UI.Image), typeof(AudioSource), typeof(Pop));
-        wire(hat.GetComponent<Pop>());
-        set(win, "hatImage", hat.GetComponent<UnityEngine.UI.Image>());
-        set(canvas, "winScreen", win);
+        var win = add<GameWinScreen>(canvas.transform, "winScreen", Vector3.zero);
+        set(win, "hatImage", wire(add<Pop>(win.transform, "hatImage", Vector3.zero, typeof(UnityEngine.UI.Image), typeof(AudioSource))).GetComponent<UnityEngine.UI.Image>());
+        set(canvas, "winScreen", wire(win));
         wire(canvas);
         ((Component)get(get(canvas, "introScreen"), "darkener")).gameObject.AddComponent<UnityEngine.UI.Image>();
         foreach (var screen in new[] { "introScreen", "pauseScreen", "gameOverScreen", "winScreen" }) ((Component)get(canvas, screen)).gameObject.SetActive(false);
@@ -245,9 +243,8 @@ public static class Game
     }
 
     /// <summary>
-    /// Fills the unset serialized fields of a game component as its prefab would: events and curves get
-    /// values, clips and sprites one named after the field, a GameObject field a child, the first field
-    /// of a component type the one on the same object, any other a child with it, itself wired.
+    /// Fills a game component's unset serialized fields as its prefab would: events, curves, named clips and
+    /// sprites; for the first field of a component type the one beside it, else a new child, itself wired.
     /// </summary>
     public static T wire<T>(T component) where T : Component
     {
@@ -274,7 +271,7 @@ public static class Game
         return component;
     }
 
-    /// <summary>A tap on the object as the player makes it: press and release over it.</summary>
+    /// <summary>A tap as the player makes it: press and release over the object.</summary>
     public static void tap(Component target)
     {
         Input.mousePosition = Camera.main.WorldToScreenPoint(target.transform.position);
@@ -284,7 +281,7 @@ public static class Game
         frames(1);
     }
 
-    /// <summary>The text a NumberLabel field of the component shows.</summary>
+    /// <summary>The text that a NumberLabel field of the component shows.</summary>
     public static string shown(object component, string label)
     {
         return ((UnityEngine.UI.Text)get(get(component, label), "text")).text;

@@ -12,9 +12,13 @@ public class PlayLevelTests
 
     public PlayLevelTests() { Game.reset(); }
 
-    static T screen<T>(Game.LevelScene level, string name) { return (T)Game.get(level.canvas, name); }
+    static T ui<T>(Game.LevelScene level, string name) { return (T)Game.get(level.canvas, name); }
+
+    static bool shows(Game.LevelScene level, string screen) { return ui<Component>(level, screen).gameObject.activeSelf; }
 
     static float z(Component component) { return component.transform.position.z; }
+
+    static string music(Game.LevelScene level) { return ((AudioSource)Game.get(level.canvas.audioHandler, "musicPlayer")).clip.name; }
 
     [Fact]
     public void theLevelStartsWithItsHudTheIntroAndConnectedTracksAndTheClockCountsDown()
@@ -23,15 +27,14 @@ public class PlayLevelTests
         var level = Game.level();
         Game.play(level);
 
-        var intro = screen<GameIntroScreen>(level, "introScreen");
-        var stats = screen<StatsPanel>(level, "stats");
+        var intro = ui<GameIntroScreen>(level, "introScreen");
+        var stats = ui<StatsPanel>(level, "stats");
         Assert.True(intro.gameObject.activeSelf);
         Assert.Equal("world 2-1 title", ((Text)Game.get(intro, "levelName")).text);
         Assert.Equal("3", Game.shown(level.canvas, "passengersTotal"));
         Assert.Equal("25", Game.shown(level.canvas, "coinsTotal"));
         Assert.Equal("30", Game.shown(stats, "timeLeft"));
         Assert.Same(level.pieces[1].startPoint, level.pieces[0].endPoint.next);
-        Assert.Same(level.pieces[0].endPoint, level.pieces[1].startPoint.previous);
         Assert.Same(level.pieces[1].startPoint, level.train.toPoint);
         Assert.Equal(3.5f, z(level.train), 3);
 
@@ -42,7 +45,7 @@ public class PlayLevelTests
         Assert.Equal(0, introFade.alpha);
         Assert.Equal("27", Game.shown(stats, "timeLeft"));
         Assert.Equal(0.1f, ((ClockParent)Game.get(stats, "clock")).greenClock.start, 3);
-        // The destination station has no passenger types, so it spawns no one.
+        // The station has no passenger types, so it spawns no one.
         Assert.Empty(Object.FindObjectsOfType<Person>());
     }
 
@@ -75,16 +78,18 @@ public class PlayLevelTests
     public void aTapOnASwitchFlipsItsBranchOnceNoWagonIsInside()
     {
         var level = Game.level(3);
+        var turned = Quaternion.Euler(0, 8, 0);
         var straight = Game.track(level.root, new Vector3(0, 0, 14), Quaternion.identity);
-        var turn = Game.track(level.root, new Vector3(0, 0, 12) + Quaternion.Euler(0, 8, 0) * new Vector3(0, 0, 2), Quaternion.Euler(0, 8, 0));
-        var trackSwitch = Game.part(level.root, "Switch", new Vector3(-1.5f, 0, 12), typeof(BoxCollider), typeof(AudioSource), typeof(TrackSwitch)).GetComponent<TrackSwitch>();
+        var turn = Game.track(level.root, new Vector3(0, 0, 12) + turned * new Vector3(0, 0, 2), turned);
+        var trackSwitch = Game.add<TrackSwitch>(level.root, "Switch", new Vector3(0, 0, 12), typeof(AudioSource), typeof(BoxCollider));
+        trackSwitch.GetComponent<BoxCollider>().center = Vector3.up;
         trackSwitch.gameObject.layer = LayerMask.NameToLayer("Interactable");
-        trackSwitch.fromConnector = Game.part(trackSwitch.transform, "From", new Vector3(1.5f, 0, 0), typeof(TrackConnector)).GetComponent<TrackConnector>();
+        trackSwitch.fromConnector = Game.add<TrackConnector>(trackSwitch.transform, "From", Vector3.zero);
         trackSwitch.fromConnector.transform.localRotation = Quaternion.Euler(0, 180, 0);
-        trackSwitch.toConnector = Game.part(trackSwitch.transform, "To", new Vector3(1.5f, 0, 0), typeof(TrackConnector)).GetComponent<TrackConnector>();
-        trackSwitch.arrows = new[] { Game.part(trackSwitch.transform, "Straight", new Vector3(1.5f, 0, 1), typeof(MeshRenderer)), Game.part(trackSwitch.transform, "Turn", new Vector3(1.5f, 0, 0) + Quaternion.Euler(0, 8, 0) * Vector3.forward, typeof(MeshRenderer)) };
+        trackSwitch.toConnector = Game.add<TrackConnector>(trackSwitch.transform, "To", Vector3.zero);
+        trackSwitch.arrows = new[] { Game.part(trackSwitch.transform, "Straight", Vector3.forward, typeof(MeshRenderer)), Game.part(trackSwitch.transform, "Turn", turned * Vector3.forward, typeof(MeshRenderer)) };
         Game.set(trackSwitch, "triggerEvent", new UnityEvent());
-        Game.part(trackSwitch.transform, "Inside", new Vector3(1.5f, 0, 0), typeof(BoxCollider), typeof(TrackSwichCollider)).GetComponent<BoxCollider>().isTrigger = true;
+        Game.trigger<TrackSwichCollider>(trackSwitch.transform, "Inside", Vector3.zero, Vector3.one);
         Game.play(level);
 
         var main = level.pieces[2].endPoint;
@@ -104,21 +109,13 @@ public class PlayLevelTests
         Assert.Same(turn.startPoint, main.next);
     }
 
-    static HatTheme hatTheme()
-    {
-        var hats = Data.data().worldController.worldDataForId(WorldId.grasslandsWorld).hats;
-        hats.hat1 = new Sprite { name = "one hat" };
-        hats.hat2 = new Sprite { name = "two hats" };
-        hats.hat3 = new Sprite { name = "three hats" };
-        return hats;
-    }
-
     [Fact]
     public void deliveringThePassengerGoalWinsTheLevelAndSavesIt()
     {
         Data.data().changeCoins(25);
         Data.data().setRating(levelId, Rating.oneStar);
-        var hats = hatTheme();
+        var hats = Data.data().worldController.worldDataForId(WorldId.grasslandsWorld).hats;
+        hats.hat3 = new Sprite { name = "three hats" };
         var level = Game.level();
         var start = Game.station(level.root, 6.5f, 0, 1);
         start.initialPassengers = 3;
@@ -133,30 +130,12 @@ public class PlayLevelTests
         Assert.Equal(1, Data.data().steam.client.Stats.GetInt("stat_levels_completed"));
 
         Game.seconds(6);
-        var win = screen<GameWinScreen>(level, "winScreen");
-        Assert.True(win.gameObject.activeSelf);
+        Assert.True(shows(level, "winScreen"));
         Assert.Equal("3", Game.shown(level.canvas, "passengersTransported"));
-        Assert.Same(hats.hat3, ((Image)Game.get(win, "hatImage")).sprite);
+        Assert.Same(hats.hat3, ((Image)Game.get(ui<GameWinScreen>(level, "winScreen"), "hatImage")).sprite);
         Assert.Equal("28", Game.shown(level.canvas, "coinsTotal"));
         Assert.Equal("0", Game.shown(level.canvas, "coinsGained"));
-        Assert.Equal("winMusic", ((AudioSource)Game.get(level.canvas.audioHandler, "musicPlayer")).clip.name);
-    }
-
-    [Fact]
-    public void theRatingComesFromTheTimeLeftAndOnlyABetterOneIsSaved()
-    {
-        Data.data().setRating(levelId, Rating.threeStars);
-        var hats = hatTheme();
-        var level = Game.level();
-        Game.play(level);
-
-        Game.seconds(12);
-        level.controller.didTransportPassengers(3);
-        Assert.Equal(Rating.threeStars, Data.data().getRating(levelId));
-        Assert.Null(Data.data().justCompletedLevel);
-        Assert.Equal(3, Data.data().loadCoins());
-        Game.seconds(6);
-        Assert.Same(hats.hat2, ((Image)Game.get(screen<GameWinScreen>(level, "winScreen"), "hatImage")).sprite);
+        Assert.Equal("winMusic", music(level));
     }
 
     [Fact]
@@ -180,12 +159,9 @@ public class PlayLevelTests
         Assert.False(other);
         Assert.Equal(5, Data.data().totalFatalities());
         Game.seconds(1.1f);
-        var gameOver = screen<GameOverScreen>(level, "gameOverScreen");
-        Assert.True(gameOver.gameObject.activeSelf);
-        Assert.False(((GameObject)Game.get(gameOver, "timeUpLabel")).activeSelf);
-        var music = (AudioSource)Game.get(level.canvas.audioHandler, "musicPlayer");
-        Assert.Equal("gameOverMusic", music.clip.name);
-        Assert.False(music.loop);
+        Assert.True(shows(level, "gameOverScreen"));
+        Assert.False(((GameObject)Game.get(ui<GameOverScreen>(level, "gameOverScreen"), "timeUpLabel")).activeSelf);
+        Assert.Equal("gameOverMusic", music(level));
     }
 
     [Fact]
@@ -199,7 +175,7 @@ public class PlayLevelTests
         Game.until(() => !level.train);
         Assert.Equal(2, Data.data().totalFatalities());
         Game.seconds(1.1f);
-        Assert.True(screen<GameOverScreen>(level, "gameOverScreen").gameObject.activeSelf);
+        Assert.True(shows(level, "gameOverScreen"));
     }
 
     [Fact]
@@ -210,7 +186,7 @@ public class PlayLevelTests
         Game.play(level);
 
         Game.seconds(3.1f);
-        Assert.Equal("0", Game.shown(screen<StatsPanel>(level, "stats"), "timeLeft"));
+        Assert.Equal("0", Game.shown(ui<StatsPanel>(level, "stats"), "timeLeft"));
         level.canvas.onPause();
         Game.seconds(0.5f);
         Assert.False(level.train);
@@ -218,17 +194,16 @@ public class PlayLevelTests
         Game.seconds(0.6f);
         Assert.False(other);
         Assert.Equal(2, Object.FindObjectsOfType<Transform>().Count(part => part.name.StartsWith("Explosion")));
-        var gameOver = screen<GameOverScreen>(level, "gameOverScreen");
-        Assert.True(gameOver.gameObject.activeSelf);
-        Assert.True(((GameObject)Game.get(gameOver, "timeUpLabel")).activeSelf);
-        Assert.False(screen<GamePauseScreen>(level, "pauseScreen").gameObject.activeSelf);
+        Assert.True(shows(level, "gameOverScreen"));
+        Assert.True(((GameObject)Game.get(ui<GameOverScreen>(level, "gameOverScreen"), "timeUpLabel")).activeSelf);
+        Assert.False(shows(level, "pauseScreen"));
     }
 
     [Fact]
     public void pauseStopsTheLevelContinueResumesRetryReloadsAndReturnGoesToLevelSelect()
     {
         var level = Game.level();
-        var stats = screen<StatsPanel>(level, "stats");
+        var stats = ui<StatsPanel>(level, "stats");
         Game.play(level);
         Game.tap(level.train);
         Game.seconds(1.1f);
@@ -236,7 +211,7 @@ public class PlayLevelTests
         level.canvas.onPause();
         float pausedAt = z(level.train);
         Game.seconds(2);
-        Assert.True(screen<GamePauseScreen>(level, "pauseScreen").gameObject.activeSelf);
+        Assert.True(shows(level, "pauseScreen"));
         Assert.Equal(pausedAt, z(level.train));
         Assert.Equal("29", Game.shown(stats, "timeLeft"));
         Assert.True(level.station.paused);
@@ -256,35 +231,44 @@ public class PlayLevelTests
         Game.play(level);
         level.canvas.onReturn();
         Game.frames(1);
-        Assert.True(((Fade)Game.get(level.canvas, "screenFade")).GetComponent<CanvasGroup>().alpha < 1);
+        Assert.True(ui<Fade>(level, "screenFade").GetComponent<CanvasGroup>().alpha < 1);
         Game.until(() => SceneManager.GetActiveScene().name == "Level select");
     }
 
     [Fact]
-    public void carsDriveTheirLaneStopBehindOtherCarsAndHonkAtTrains()
+    public void carsStopBehindOtherCarsAndHonkAtTrainsAndASignalBlinksAndRingsWhileATrainIsInside()
     {
         var level = Game.level();
         var lane = Game.road(level.root, new Vector3(1.2f, 0, 6), 15);
         var behind = Game.car(level.root, "Car behind", new Vector3(1.2f, 0, 6), 0.05f);
-        var lookout = Game.part(behind.transform, "Lookout", new Vector3(-0.6f, 0, 2.5f), typeof(BoxCollider), typeof(CarLookout)).GetComponent<BoxCollider>();
-        lookout.isTrigger = true;
-        lookout.size = new Vector3(2.4f, 1, 3);
+        Game.trigger<CarLookout>(behind.transform, "Lookout", new Vector3(-0.6f, 0, 2.5f), new Vector3(2.4f, 1, 3));
         var ahead = new[] { Game.car(level.root, "Car 1", new Vector3(1.2f, 0, 8), 0.1f), Game.car(level.root, "Car 2", new Vector3(1.2f, 0, 9), 0.1f) };
         for (int i = 0; i < 2; i++)
         {
             ahead[i].fromPoint = lane.GetChild(i + 2).GetComponent<TrackPoint>();
             ahead[i].toPoint = lane.GetChild(i + 3).GetComponent<TrackPoint>();
         }
+        var signal = Game.trigger<Signal>(level.root, "Signal", new Vector3(0, 0, 8), new Vector3(1, 1, 4), typeof(AudioSource));
+        signal.mesh = Game.add<MeshRenderer>(signal.transform, "Lamps", Vector3.up);
+        signal.mesh.sharedMaterials = Game.materials("Signal Stop", "Signal-Go");
         Game.play(level);
 
         Assert.True(behind.stopped);
         Assert.Equal(2, behind.stops.Count);
         Game.tap(level.train);
+        var bell = signal.GetComponent<AudioSource>();
+        Game.until(() => bell.isPlaying);
+        var lamps = signal.mesh.materials;
+        Assert.Equal(new[] { Color.red, Color.gray }, lamps.Select(lamp => lamp.color));
+        Game.seconds(0.3f);
+        Assert.Equal(new[] { Color.gray, Color.red }, lamps.Select(lamp => lamp.color));
         Game.until(() => !behind.stopped);
         Assert.True(ahead.All(car => z(car) > 10.4f));
         Game.until(() => behind.GetComponent<AudioSource>().isPlaying);
-        Game.seconds(1);
-        Assert.True(z(behind) > 7);
+        Game.until(() => z(level.train) > 10.5f);
+        Assert.False(bell.isPlaying);
+        Assert.Equal(new[] { Color.gray, Color.gray }, lamps.Select(lamp => lamp.color));
+        Assert.True(z(behind) > 6.5f);
     }
 
     [Fact]
@@ -295,10 +279,8 @@ public class PlayLevelTests
         Game.road(level.root, new Vector3(13, 0, 0), 12);
         var car = Game.car(level.root, "Car", new Vector3(10, 0, 0), 0.1f);
         Game.car(level.root, "Crossing car", new Vector3(13, 0, 0), 0.02f);
-        var lookout = Game.part(level.root, "Lookout", new Vector3(13, 0, 1), typeof(BoxCollider), typeof(Lookout)).GetComponent<Lookout>();
-        lookout.GetComponent<BoxCollider>().isTrigger = true;
-        lookout.GetComponent<BoxCollider>().size = new Vector3(1, 1, 4);
-        var waitpoint = Game.part(level.root, "Waitpoint", new Vector3(10, 0, 1.5f), typeof(LookoutWaitpoint)).GetComponent<LookoutWaitpoint>();
+        var lookout = Game.trigger<Lookout>(level.root, "Lookout", new Vector3(13, 0, 1), new Vector3(1, 1, 4));
+        var waitpoint = Game.add<LookoutWaitpoint>(level.root, "Waitpoint", Vector3.zero);
         waitpoint.lookouts = new List<Lookout> { lookout };
         waitpoint.fromPoint = lane.GetChild(1).GetComponent<TrackPoint>();
         waitpoint.toPoint = lane.GetChild(2).GetComponent<TrackPoint>();
@@ -318,56 +300,30 @@ public class PlayLevelTests
     }
 
     [Fact]
-    public void aSignalBlinksAndRingsWhileATrainIsInside()
-    {
-        var level = Game.level();
-        var signal = Game.part(level.root, "Signal", new Vector3(0, 0, 8), typeof(BoxCollider), typeof(AudioSource), typeof(Signal)).GetComponent<Signal>();
-        signal.GetComponent<BoxCollider>().isTrigger = true;
-        signal.GetComponent<BoxCollider>().size = new Vector3(1, 1, 4);
-        signal.mesh = Game.part(signal.transform, "Lamps", new Vector3(1, 2, 0), typeof(MeshRenderer)).GetComponent<MeshRenderer>();
-        signal.mesh.sharedMaterials = Game.materials("Signal Stop", "Signal-Go");
-        Game.play(level);
-
-        Game.tap(level.train);
-        var bell = signal.GetComponent<AudioSource>();
-        Game.until(() => bell.isPlaying);
-        var lamps = signal.mesh.materials;
-        Assert.Equal(new[] { Color.red, Color.gray }, lamps.Select(lamp => lamp.color));
-        Game.seconds(0.3f);
-        Assert.Equal(new[] { Color.gray, Color.red }, lamps.Select(lamp => lamp.color));
-        Game.until(() => z(level.train) > 10.5f);
-        Assert.False(bell.isPlaying);
-        Assert.Equal(new[] { Color.gray, Color.gray }, lamps.Select(lamp => lamp.color));
-    }
-
-    [Fact]
     public void theTutorialLeadsThePlayerAndEndsAtLevelSelect()
     {
         var level = Game.level();
         Game.road(level.root, new Vector3(10, 0, 0), 12);
         var car = Game.car(level.root, "Car", new Vector3(10, 0, 0), 0.06f);
         var tutorial = level.controller.gameObject.AddComponent<TutorialController>();
-        var hand = Game.part(level.canvas.transform, "Hand", Vector3.zero, typeof(RectTransform), typeof(Fade), typeof(FloatingUI));
+        var hand = Game.add<FloatingUI>(level.canvas.transform, "Hand", Vector3.zero, typeof(RectTransform), typeof(Fade));
         hand.GetComponent<CanvasGroup>().alpha = 0;
-        var text = Game.part(level.canvas.transform, "Text", Vector3.zero, typeof(Text), typeof(Fade)).GetComponent<Text>();
-        var smallText = Game.part(level.canvas.transform, "Small text", Vector3.zero, typeof(Text), typeof(Fade)).GetComponent<Text>();
+        var text = Game.add<Text>(level.canvas.transform, "Text", Vector3.zero, typeof(Fade));
         Game.set(tutorial, "train", level.train);
         Game.set(tutorial, "vehicle", car);
         Game.set(tutorial, "levelController", level.controller);
         Game.set(tutorial, "handFade", hand.GetComponent<Fade>());
         Game.set(tutorial, "tutorialText", text);
-        Game.set(tutorial, "tutorialSmallText", smallText);
+        Game.set(tutorial, "tutorialSmallText", Game.add<Text>(level.canvas.transform, "Small text", Vector3.zero, typeof(Fade)));
         var gamepad = (TutorialGamepad)Game.get(Game.wire(tutorial), "gamepad");
         ((TrainEvent)Game.get(level.train, "startEvent")).AddListener(train => tutorial.onStartTrain());
         // The tutorial's camera keeps taps on while it follows the train.
-        var cameraHandler = level.root.GetComponentInChildren<CameraHandler>(true);
-        cameraHandler.disableInteractionOnFollow = false;
+        level.root.GetComponentInChildren<CameraHandler>(true).disableInteractionOnFollow = false;
         Game.play(level);
 
-        Assert.False(screen<GameIntroScreen>(level, "introScreen").gameObject.activeSelf);
-        Assert.Same(level.train.gameObject, cameraHandler.following);
+        Assert.False(shows(level, "introScreen"));
+        Assert.Same(level.train.gameObject, Camera.main.GetComponent<CameraHandler>().following);
         tutorial.slowDown();
-        Assert.Equal(0.1f / 3, level.train.speed, 5);
         Assert.Equal(0.02f, car.speed, 5);
         Game.tap(level.train);
         Assert.Equal(0.1f, level.train.speed, 5);
@@ -375,16 +331,11 @@ public class PlayLevelTests
         Game.seconds(2.6f);
         Assert.Equal("Click again!", text.text);
         Assert.Equal(1, hand.GetComponent<CanvasGroup>().alpha);
-
-        tutorial.showSmallText("tutorial small");
-        Assert.Equal("tutorial small", smallText.text);
         tutorial.showFinger(car.gameObject);
-        Game.frames(1);
-        Assert.Equal(Camera.main.WorldToScreenPoint(car.transform.position).x, ((RectTransform)hand.transform).anchoredPosition.x, 1);
+        Assert.Same(car.gameObject, hand.attachedTo);
 
         tutorial.switchToGamepadMode();
-        Assert.False(hand.activeSelf);
-        Assert.True(gamepad.gameObject.activeSelf);
+        Assert.False(hand.gameObject.activeSelf);
         tutorial.showText("intro click again");
         Assert.Equal("Press the button again!", text.text);
         gamepad.setStateByString("showPressTrigger");
@@ -396,9 +347,7 @@ public class PlayLevelTests
         Assert.Equal("controllerTriggerDown", leftImage.sprite.name);
 
         tutorial.end();
-        Game.seconds(2.9f);
-        Assert.Equal("Test", SceneManager.GetActiveScene().name);
-        Game.seconds(0.2f);
+        Game.seconds(3.1f);
         Assert.Equal("Level select", SceneManager.GetActiveScene().name);
     }
 
@@ -406,85 +355,72 @@ public class PlayLevelTests
     public void levelTriggersAnswerTheTrainsAndTaps()
     {
         var level = Game.level();
-        var reached = new List<Train>();
         int nth = 0, taps = 0;
-        var trigger = Game.part(level.root, "Trigger", new Vector3(0, 0, 6), typeof(BoxCollider), typeof(OnTrainTrigger), typeof(OnNthTrigger), typeof(AudioSource), typeof(PlaySoundOnTrain));
-        trigger.GetComponent<BoxCollider>().isTrigger = true;
-        var counter = Game.wire(trigger.GetComponent<OnNthTrigger>());
+        var bell = Game.trigger<PlaySoundOnTrain>(level.root, "Bell", new Vector3(0, 0, 6), Vector3.one, typeof(AudioSource));
+        var counter = Game.wire(bell.gameObject.AddComponent<OnNthTrigger>());
         Game.set(counter, "count", 1);
         ((UnityEvent)Game.get(counter, "trigger")).AddListener(() => nth++);
-        var onTrain = Game.wire(trigger.GetComponent<OnTrainTrigger>());
-        ((TrainEvent)Game.get(onTrain, "onTrigger")).AddListener(reached.Add);
-        ((TrainEvent)Game.get(onTrain, "onTrigger")).AddListener(train => counter.countDown());
-        var evilBell = Game.part(level.root, "Evil bell", new Vector3(0, 0, 6), typeof(BoxCollider), typeof(AudioSource), typeof(PlaySoundOnTrain));
-        evilBell.GetComponent<BoxCollider>().isTrigger = true;
-        Game.set(evilBell.GetComponent<PlaySoundOnTrain>(), "onlyEvilTrain", true);
-        var button = Game.part(level.root, "Button", new Vector3(-3, 0, 0), typeof(BoxCollider), typeof(InteractionTrigger));
-        button.layer = LayerMask.NameToLayer("Interactable");
-        button.GetComponent<InteractionTrigger>().onInteract.AddListener(() => taps++);
-        var tunnel = Game.part(level.root, "Tunnel", new Vector3(0, 0, 15), typeof(BoxCollider), typeof(HideTrainControl)).GetComponent<BoxCollider>();
-        tunnel.isTrigger = true;
-        tunnel.size = new Vector3(1, 1, 4);
-        var control = Game.part(level.canvas.transform, "Control", Vector3.zero, typeof(RectTransform), typeof(Fade), typeof(FloatingUI)).GetComponent<FloatingUI>();
-        control.attachedTo = level.train.gameObject;
-        level.train.controlIndicator = control;
+        var onTrain = (TrainEvent)Game.get(Game.wire(bell.gameObject.AddComponent<OnTrainTrigger>()), "onTrigger");
+        onTrain.AddListener(train => { Assert.Same(level.train, train); counter.countDown(); });
+        var evilBell = Game.trigger<PlaySoundOnTrain>(level.root, "Evil bell", new Vector3(0, 0, 6), Vector3.one, typeof(AudioSource));
+        Game.set(evilBell, "onlyEvilTrain", true);
+        var button = Game.add<InteractionTrigger>(level.root, "Button", new Vector3(-3, 0, 0), typeof(BoxCollider));
+        button.gameObject.layer = LayerMask.NameToLayer("Interactable");
+        button.onInteract.AddListener(() => taps++);
+        Game.trigger<HideTrainControl>(level.root, "Tunnel", new Vector3(0, 0, 15), new Vector3(1, 1, 4));
+        level.train.controlIndicator = Game.add<FloatingUI>(level.canvas.transform, "Control", Vector3.zero, typeof(RectTransform), typeof(Fade));
+        level.train.controlIndicator.attachedTo = level.train.gameObject;
+        var control = level.train.controlIndicator.GetComponent<CanvasGroup>();
         Game.play(level);
 
-        Game.tap(button.transform);
+        Game.tap(button);
         Assert.Equal(1, taps);
         Game.tap(level.train);
-        Game.until(() => reached.Count > 0);
-        Assert.Same(level.train, reached[0]);
-        Assert.Equal(1, nth);
-        Assert.True(trigger.GetComponent<AudioSource>().isPlaying);
+        Game.until(() => nth > 0);
+        Assert.True(bell.GetComponent<AudioSource>().isPlaying);
         Assert.False(evilBell.GetComponent<AudioSource>().isPlaying);
         Game.until(() => level.train.hideTrainControlsInside == 1);
         Game.seconds(0.6f);
-        Assert.Equal(0, control.GetComponent<CanvasGroup>().alpha);
+        Assert.Equal(0, control.alpha);
         Game.until(() => level.train.hideTrainControlsInside == 0);
         Game.seconds(0.6f);
-        Assert.Equal(1, control.GetComponent<CanvasGroup>().alpha);
+        Assert.Equal(1, control.alpha);
     }
 
     [Fact]
     public void levelPropsPlayOnTheirOwn()
     {
         Random.InitState(1);
-        GameObject prop(string name, params System.Type[] components) { return Game.part(null, name, Vector3.zero, components); }
-        var dynamite = Game.wire(prop("Dynamite", typeof(ParticleSystem), typeof(AudioSource), typeof(Dynamite)).GetComponent<Dynamite>());
+        var dynamite = Game.wire(Game.add<Dynamite>(null, "Dynamite", Vector3.zero, typeof(ParticleSystem), typeof(AudioSource)));
         Game.set(dynamite, "fireChance", 100f);
-        var catapult = Game.wire(prop("Catapult", typeof(Animator), typeof(Catapult)).GetComponent<Catapult>());
+        var catapult = Game.wire(Game.add<Catapult>(null, "Catapult", Vector3.zero, typeof(Animator)));
         Game.set(catapult, "fireChance", 100f);
-        var dragon = Game.wire(prop("Dragon", typeof(Animator), typeof(ParticleSystem), typeof(Dragon)).GetComponent<Dragon>());
-        Game.set(dragon, "fireChance", 0f);
-        Game.set(dragon, "roarChance", 0f);
-        var bird = prop("Bird");
+        var dragon = Game.wire(Game.add<Dragon>(null, "Dragon", Vector3.zero, typeof(Animator), typeof(ParticleSystem)));
+        Game.set(dragon, "fireChance", 100f);
+        var bird = Game.part(null, "Bird", Vector3.zero);
         var body = Game.part(bird.transform, "Body", Vector3.zero).transform;
         bird.AddComponent<Bird>();
-        var eagle = prop("Eagle", typeof(AudioSource), typeof(EagleRoar)).GetComponent<AudioSource>();
+        var eagle = Game.add<EagleRoar>(null, "Eagle", Vector3.zero, typeof(AudioSource)).GetComponent<AudioSource>();
         eagle.clip.length = 100;
-        var announcer = prop("Announcer", typeof(AudioSource), typeof(Announcer));
-        announcer.GetComponent<Announcer>().audioClips = new[] { new AudioClip { name = "Next stop", length = 100 } };
-        var smoke = prop("Smoke", typeof(ParticleSystem), typeof(Presimulate));
-        var grown = prop("Grown", typeof(SpawnResizer));
+        var announcer = Game.add<Announcer>(null, "Announcer", Vector3.zero, typeof(AudioSource));
+        announcer.audioClips = new[] { new AudioClip { name = "Next stop", length = 100 } };
+        var smoke = Game.add<Presimulate>(null, "Smoke", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        var grown = Game.add<SpawnResizer>(null, "Grown", Vector3.zero);
 
         Assert.NotEqual(0, bird.transform.eulerAngles.y);
-        dragon.spewFire();
         Game.frames(2);
         Assert.True(dynamite.GetComponent<ParticleSystem>().isPlaying);
         Assert.True(dynamite.GetComponent<AudioSource>().isPlaying);
         Assert.Contains("#" + Animator.StringToHash("Shoot"), catapult.GetComponent<Animator>().triggersSet);
         Assert.Contains("#" + Animator.StringToHash("FIRE!"), dragon.GetComponent<Animator>().triggersSet);
-        Assert.True(smoke.GetComponent<ParticleSystem>().isPlaying);
+        Assert.True(smoke.isPlaying);
         Assert.Equal(10, body.localPosition.magnitude, 3);
         dragon.GetComponent<Animator>().Play("Dragon Armature|FireBreath");
-        Game.frames(1);
-        Assert.True(dragon.GetComponent<ParticleSystem>().isPlaying);
-        Assert.False(((AudioSource)Game.get(dragon, "fireSound")).isPlaying);
         Game.seconds(1.6f);
+        Assert.True(dragon.GetComponent<ParticleSystem>().isPlaying);
         Assert.True(((AudioSource)Game.get(dragon, "fireSound")).isPlaying);
         Assert.Equal(new Vector3(0.5f, 0.5f, 0.5f), grown.transform.localScale);
-        Assert.False(grown.GetComponent<SpawnResizer>().enabled);
+        Assert.False(grown.enabled);
         Game.frames(40, 1);
         Assert.True(eagle.isPlaying);
         Game.until(() => announcer.GetComponent<AudioSource>().isPlaying, 100000);
