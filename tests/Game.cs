@@ -210,15 +210,6 @@ public static class Game
         return gift;
     }
 
-    /// <summary>A mouse press and release over the object, as InputHandler reads a tap.</summary>
-    public static void tap(Transform target)
-    {
-        Input.mousePosition = Camera.main.WorldToScreenPoint(target.position);
-        Input.Set(0, true);
-        frames(1);
-        Input.Set(0, false);
-        frames(1);
-    }
     #endregion
 
     #region Issue 4
@@ -397,7 +388,7 @@ public static class Game
     /// turn); a child object; an asset named after the field; a linear curve; an event; an empty array.
     /// Public GameObject fields, targets set while playing, stay empty.
     /// </summary>
-    public static Component wire(Component component, int depth = 3)
+    public static T wire<T>(T component, int depth = 3) where T : Component
     {
         var taken = new System.Collections.Generic.List<object>();
         for (var type = component.GetType(); type.Assembly != typeof(Object).Assembly; type = type.BaseType)
@@ -746,6 +737,201 @@ public static class Game
         e.select(name);
         click(x + 0.1f, z + 0.1f);
         return e.level.placedPieces.LastOrDefault();
+    }
+    #endregion
+
+    #region Issue 3
+    public sealed class LevelScene
+    {
+        public Transform root;
+        public LevelController controller;
+        public GameCanvas canvas;
+        public Train train;
+        public Wagon wagon;
+        public Station station;
+        public TrackPiece[] pieces;
+    }
+
+    static GameObject person, coin, explosion;
+
+    /// <summary>
+    /// The scene of grasslands level 1, built inactive for a test to add to before <see cref="play"/>: tracks of
+    /// 4 units along z from 0, a stopped train with a wagon heading +z from z 3.5, a station of type 1 spawning
+    /// no one beside z 10, a LevelController with its GameCanvas, a main camera looking down, an EventSystem.
+    /// </summary>
+    public static LevelScene level(int pieces = 6, int timeLimit = 30)
+    {
+        Wagon.crashParent = null;
+        if (!person)
+        {
+            person = part(Host.assets(), "Person", Vector3.zero, typeof(MeshRenderer), typeof(Person));
+            person.GetComponent<MeshRenderer>().sharedMaterials = materials("Person");
+            person.GetComponent<Person>().materials = materials("Red", "Green", "Blue", "Yellow");
+            coin = part(Host.assets(), "Coin", Vector3.zero);
+            explosion = part(Host.assets(), "Explosion", Vector3.zero);
+        }
+        var scene = new LevelScene { root = new GameObject("Level").transform, pieces = new TrackPiece[pieces] };
+        scene.root.gameObject.SetActive(false);
+        for (int i = 0; i < pieces; i++) scene.pieces[i] = track(scene.root, new Vector3(0, 0, 4 * i + 2), Quaternion.identity);
+        scene.train = vehicle<Train>(scene.root, "Train", new Vector3(0, 0, 6));
+        scene.train.wagon = scene.wagon = vehicle<Wagon>(scene.root, "Wagon", new Vector3(0, 0, 5));
+        scene.station = station(scene.root, 10, 1);
+        var camera = add<Camera>(wire(add<DropIn3D>(scene.root, "Camera pivot", new Vector3(0, 20, 0))).transform, "Main Camera", Vector3.zero, typeof(InputHandler), typeof(CameraHandler));
+        camera.tag = "MainCamera";
+        camera.transform.rotation = Quaternion.Euler(90, 0, 0);
+        camera.orthographic = true;
+        camera.GetComponent<InputHandler>().layer = 1 << LayerMask.NameToLayer("Interactable");
+        part(scene.root, "EventSystem", Vector3.zero, typeof(UnityEngine.EventSystems.EventSystem));
+        scene.canvas = canvas(scene.root);
+        scene.controller = add<LevelController>(scene.root, "Level Controller", Vector3.zero);
+        set(scene.controller, "ui", scene.canvas);
+        set(scene.controller, "levelId", new LevelId(WorldId.grasslandsWorld, 1));
+        set(scene.controller, "timeLimit", timeLimit);
+        set(scene.controller, "passengerGoal", 3);
+        return scene;
+    }
+
+    /// <summary>Loads the scene: its objects wake, the controller finds what it holds, the first frame runs.</summary>
+    public static void play(LevelScene scene)
+    {
+        scene.root.gameObject.SetActive(true);
+        scene.controller.findStationsCarsAndTrains();
+        frames(1);
+    }
+
+    /// <summary>A new object under the parent, its components awake if the parent is active, its sound with a clip.</summary>
+    public static GameObject part(Transform parent, string name, Vector3 position, params Type[] components)
+    {
+        var part = new GameObject(name);
+        part.transform.SetParent(parent, false);
+        part.transform.localPosition = position;
+        foreach (var component in components) part.AddComponent(component);
+        var audio = part.GetComponent<AudioSource>();
+        if (audio) { audio.clip = new AudioClip { name = name, length = 1 }; audio.playOnAwake = false; }
+        return part;
+    }
+
+    public static T add<T>(Transform parent, string name, Vector3 position, params Type[] components) where T : Component
+    {
+        return part(parent, name, position, components).AddComponent<T>();
+    }
+
+    /// <summary>A trigger box of the size with the components.</summary>
+    public static T trigger<T>(Transform parent, string name, Vector3 position, Vector3 size, params Type[] components) where T : Component
+    {
+        var box = add<BoxCollider>(parent, name, position, components);
+        box.isTrigger = true;
+        box.size = size;
+        return box.GetComponent<T>() ?? box.gameObject.AddComponent<T>();
+    }
+
+    public static Material[] materials(params string[] names)
+    {
+        return Array.ConvertAll(names, name => new Material(Shader.Find("Standard")) { name = name });
+    }
+
+    /// <summary>A "Track straight x1" of 4 units: "Start" and "End" connectors, track points "Cube 01" and "Cube 02".</summary>
+    public static TrackPiece track(Transform parent, Vector3 position, Quaternion rotation)
+    {
+        var piece = part(parent, "Track straight x1", position);
+        piece.tag = "Rail";
+        piece.transform.rotation = rotation;
+        for (int end = 0; end < 2; end++)
+        {
+            var connector = add<TrackConnector>(piece.transform, end == 0 ? "Start" : "End", new Vector3(0, 0, end * 4 - 2), typeof(BoxCollider)).transform;
+            connector.gameObject.layer = LayerMask.NameToLayer("TrackConnectors");
+            connector.localScale = Vector3.one * 0.2f;
+            connector.localRotation = Quaternion.Euler(0, 180 - end * 180, 0);
+            add<TrackPoint>(piece.transform, "Cube 0" + (end + 1), new Vector3(0, 0, end * 3 - 1.5f));
+        }
+        return piece.AddComponent<TrackPiece>();
+    }
+
+    /// <summary>A train, wagon or car of length 1: a trigger box, two seats, a mesh with its horn, a tap target.</summary>
+    public static T vehicle<T>(Transform parent, string name, Vector3 position) where T : Wagon
+    {
+        var vehicle = trigger<T>(parent, name, position, Vector3.one * 0.8f, typeof(AudioSource));
+        vehicle.length = 1;
+        vehicle.seats = new System.Collections.Generic.List<GameObject> { part(vehicle.transform, "Seat", Vector3.zero, typeof(MeshRenderer)), part(vehicle.transform, "Seat", Vector3.zero, typeof(MeshRenderer)) };
+        vehicle.brakeParticles = new ParticleSystem[0];
+        vehicle.brakeLights = new GameObject[0];
+        vehicle.materials = new Material[0];
+        vehicle.meshes = part(vehicle.transform, "Meshes", Vector3.zero);
+        vehicle.mesh = part(vehicle.meshes.transform, "Mesh", Vector3.zero, typeof(MeshRenderer), typeof(AudioSource), typeof(BoxCollider));
+        vehicle.mesh.GetComponent<BoxCollider>().enabled = false;
+        vehicle.explosionObject = explosion;
+        add<WagonInteract>(vehicle.transform, "Tap", Vector3.zero, typeof(BoxCollider)).gameObject.layer = LayerMask.NameToLayer("Interactable");
+        if (vehicle is Train) typeof(Train).GetField("startEvent", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(vehicle, new TrainEvent());
+        return vehicle;
+    }
+
+    /// <summary>A station beside the track at z, with its "At station cube" on the track.</summary>
+    public static Station station(Transform parent, float z, int type, params int[] generates)
+    {
+        var station = add<Station>(parent, "Station", new Vector3(2, 0, z), typeof(AudioSource));
+        trigger<Transform>(station.transform, "At station cube", new Vector3(-2, 0, 0), Vector3.one * 0.5f).tag = "At station cube";
+        station.platforms = new[] { part(station.transform, "Platform", Vector3.zero).transform };
+        station.stationMesh = part(station.transform, "Mesh", Vector3.zero, typeof(MeshRenderer));
+        station.stationMesh.GetComponent<MeshRenderer>().sharedMaterials = materials("Variable");
+        station.materials = materials("Red", "Green", "Blue", "Yellow");
+        station.personPrefab = person;
+        station.coinPrefab = coin;
+        station.type = type;
+        foreach (int generated in generates) set(station, "generateType" + generated, true);
+        return station;
+    }
+
+    /// <summary>A "Road straight" whose "Left" lane has points one unit apart along z; returns the lane.</summary>
+    public static Transform road(Transform parent, Vector3 position, int points)
+    {
+        var road = part(parent, "Road straight", position);
+        road.tag = "Road";
+        var lane = part(road.transform, "Left", Vector3.zero).transform;
+        for (int i = 1; i <= points; i++) add<TrackPoint>(lane, "Cube " + i.ToString("00"), new Vector3(0, 0, i - 1));
+        return lane;
+    }
+
+    public static Car car(Transform parent, string name, Vector3 position, float speed)
+    {
+        var car = vehicle<Car>(parent, name, position);
+        car.roadSide = "left";
+        car.stopped = false;
+        car.speed = speed;
+        return car;
+    }
+
+    /// <summary>The HUD wired as its prefab is, the screens hidden, the clocks and the hat able to pop.</summary>
+    static GameCanvas canvas(Transform parent)
+    {
+        var canvas = add<GameCanvas>(parent, "GameCanvas", Vector3.zero, typeof(Canvas));
+        var stats = wire(add<StatsPanel>(canvas.transform, "stats", Vector3.zero));
+        var clock = (ClockParent)get(stats, "clock");
+        foreach (var hand in new[] { clock.greenClock, clock.yellowClock, clock.redClock }) wire(hand.gameObject.AddComponent<Pop>());
+        set(canvas, "stats", stats);
+        set(canvas, "clock", clock);
+        var win = add<GameWinScreen>(canvas.transform, "winScreen", Vector3.zero);
+        set(win, "hatImage", wire(add<Pop>(win.transform, "hatImage", Vector3.zero, typeof(UnityEngine.UI.Image), typeof(AudioSource))).GetComponent<UnityEngine.UI.Image>());
+        set(canvas, "winScreen", wire(win));
+        wire(canvas);
+        ((Component)get(get(canvas, "introScreen"), "darkener")).gameObject.AddComponent<UnityEngine.UI.Image>();
+        foreach (var screen in new[] { "introScreen", "pauseScreen", "gameOverScreen", "winScreen" }) ((Component)get(canvas, screen)).gameObject.SetActive(false);
+        return canvas;
+    }
+
+    /// <summary>A tap as the player makes it: press and release over the object.</summary>
+    public static void tap(Component target)
+    {
+        Input.mousePosition = Camera.main.WorldToScreenPoint(target.transform.position);
+        Input.Set(0, true);
+        frames(1);
+        Input.Set(0, false);
+        frames(1);
+    }
+
+    /// <summary>The text that a NumberLabel field of the component shows.</summary>
+    public static string shown(object component, string label)
+    {
+        return ((UnityEngine.UI.Text)get(get(component, label), "text")).text;
     }
     #endregion
 }
