@@ -24,12 +24,10 @@ namespace UnityEngine
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
         public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "unity-persistent");
-        public static string dataPath { get { return AppContext.BaseDirectory; } }
         public static string version { get { return "1.0"; } }
         public static string buildGUID { get { return "00000000000000000000000000000000"; } }
         public static int targetFrameRate { get; set; } = -1;
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
         public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
         public static void Quit() { Debug.Log("Quit"); }
     }
@@ -40,14 +38,12 @@ namespace UnityEngine
         public int width, height, refreshRate;
         public override string ToString() { return width + " x " + height + " @ " + refreshRate + "Hz"; }
     }
-    public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
 
     public static class Screen
     {
         public static int width { get; private set; } = 1280;
         public static int height { get; private set; } = 720;
         public static bool fullScreen { get; set; }
-        public static float dpi { get { return 96f; } }
         public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
         public static Resolution[] resolutions
         {
@@ -73,31 +69,23 @@ namespace UnityEngine
         RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt, RightCommand = 309, LeftCommand = 310,
         Mouse0 = 323, Mouse1, Mouse2, JoystickButton0 = 330, JoystickButton1, JoystickButton2, JoystickButton3
     }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
     public struct Touch
     {
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public TouchPhase phase { get; set; }
-        public int fingerId { get; set; }
     }
 
     /// <summary>Input holds the values the host sets; Down and Up answer for the frame after a change.</summary>
     public static class Input
     {
         static readonly HashSet<object> held = new HashSet<object>(), before = new HashSet<object>(), down = new HashSet<object>(), up = new HashSet<object>();
-        static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         public static Vector3 mousePosition { get; set; }
-        public static Vector2 mouseScrollDelta { get; set; }
         public static List<Touch> touches { get; } = new List<Touch>();
         public static int touchCount { get { return touches.Count; } }
         public static Touch GetTouch(int index) { return touches[index]; }
-        public static bool touchSupported { get { return false; } }
         public static string[] GetJoystickNames() { return new string[0]; }
 
         /// <summary>Presses or releases a key, a mouse button (its number) or a named button.</summary>
         public static void Set(object keyOrButton, bool pressed) { if (pressed) held.Add(keyOrButton); else held.Remove(keyOrButton); }
-        public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
 
         internal static void BeginFrame()
         {
@@ -110,15 +98,10 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKey(string name) { return held.Contains(name); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
         public static bool GetMouseButton(int button) { return held.Contains(button); }
         public static bool GetMouseButtonDown(int button) { return down.Contains(button); }
         public static bool GetMouseButtonUp(int button) { return up.Contains(button); }
         public static bool GetButton(string buttonName) { return held.Contains(buttonName); }
-        public static bool GetButtonDown(string buttonName) { return down.Contains(buttonName); }
-        public static bool GetButtonUp(string buttonName) { return up.Contains(buttonName); }
-        public static float GetAxis(string axisName) { float v; return axes.TryGetValue(axisName, out v) ? v : 0f; }
-        public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
     }
 
     public class TextAsset : Object
@@ -126,7 +109,6 @@ namespace UnityEngine
         readonly string m_Text;
         public TextAsset(string text) { m_Text = text; }
         public string text { get { return m_Text; } }
-        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(m_Text); } }
     }
 
     public static class Resources
@@ -160,11 +142,7 @@ namespace UnityEngine
         public static void SetInt(string key, int value) { values[key] = value; }
         public static float GetFloat(string key, float defaultValue = 0f) { object v; return values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
         public static void SetFloat(string key, float value) { values[key] = value; }
-        public static string GetString(string key, string defaultValue = "") { object v; return values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
-        public static void SetString(string key, string value) { values[key] = value; }
-        public static bool HasKey(string key) { return values.ContainsKey(key); }
         public static void DeleteKey(string key) { values.Remove(key); }
-        public static void DeleteAll() { values.Clear(); }
         public static void Save() { }
     }
 
@@ -174,13 +152,10 @@ namespace UnityEngine
         public static void Log(object message) { Console.WriteLine(message); }
         public static void Log(object message, Object context) { Log(message); }
         public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
         public static void LogError(object message) { Console.WriteLine("Error: " + message); }
         public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogException(Exception exception) { Console.WriteLine("Exception: " + exception); }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
     }
 
     public enum ShadowQuality { Disable, HardOnly, All }
@@ -191,12 +166,10 @@ namespace UnityEngine
         public static ShadowResolution shadowResolution { get; set; }
         public static ShadowQuality shadows { get; set; } = ShadowQuality.All;
         public static int vSyncCount { get; set; } = 1;
-        public static int antiAliasing { get; set; }
     }
     public static class SystemInfo
     {
         public static string deviceUniqueIdentifier { get { return Environment.MachineName; } }
-        public static string deviceModel { get { return "PC"; } }
     }
     public static class Cursor { public static bool visible { get; set; } = true; }
 }
@@ -206,8 +179,6 @@ namespace UnityEngine.Assertions
     public static class Assert
     {
         public static void IsTrue(bool condition, string message = null) { if (!condition) Debug.LogError("Assertion failed: " + message); }
-        public static void IsFalse(bool condition, string message = null) { IsTrue(!condition, message); }
-        public static void IsNotNull(object value, string message = null) { IsTrue(value != null, message); }
         public static void AreEqual<T>(T expected, T actual, string message = null) { IsTrue(Equals(expected, actual), message); }
     }
 }

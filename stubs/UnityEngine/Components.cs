@@ -30,7 +30,6 @@ namespace UnityEngine
         public void SetFloat(int nameID, float value) { properties["#" + nameID] = value; }
         public float GetFloat(string name) { object v; return properties.TryGetValue(name, out v) ? (float)v : 0f; }
         public void SetVector(string name, Vector4 value) { properties[name] = value; }
-        public void SetTexture(string name, Texture value) { properties[name] = value; }
         public void SetTextureOffset(string name, Vector2 value) { properties[name + "_ST"] = value; }
         public bool SetPass(int pass) { return true; }
     }
@@ -56,7 +55,6 @@ namespace UnityEngine
         public static void ReleaseTemporary(RenderTexture temp) { }
         public void DiscardContents() { }
         public bool Create() { return true; }
-        public void Release() { }
     }
     public class Sprite : Object
     {
@@ -83,9 +81,6 @@ namespace UnityEngine
                 return b;
             }
         }
-        public int subMeshCount { get { return 1; } }
-        public void RecalculateBounds() { }
-        public void RecalculateNormals() { }
         public void CombineMeshes(CombineInstance[] combine) { CombineMeshes(combine, true, true); }
         public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices)
         {
@@ -103,7 +98,6 @@ namespace UnityEngine
     public struct CombineInstance
     {
         public Mesh mesh;
-        public int subMeshIndex;
         public Matrix4x4 transform;
     }
     public sealed class MeshFilter : Component { public Mesh sharedMesh; public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } } }
@@ -145,7 +139,6 @@ namespace UnityEngine
                 return Physics.WorldBounds(transform, filter != null && filter.sharedMesh != null ? filter.sharedMesh.bounds : new Bounds());
             }
         }
-        public bool isVisible { get { return enabled; } }
     }
     public class MeshRenderer : Renderer { }
     public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh; }
@@ -154,24 +147,17 @@ namespace UnityEngine
         public int positionCount;
         public float startWidth, endWidth;
         public Color startColor, endColor;
-        public bool useWorldSpace = true;
         public Vector3[] positions = new Vector3[0];
-        public void SetPosition(int index, Vector3 position) { positions[index] = position; }
         public void SetPositions(Vector3[] positions) { this.positions = positions.ToArray(); positionCount = positions.Length; }
     }
 
-    public enum CameraClearFlags { Skybox = 1, Color = 2, Depth = 3, Nothing = 4 }
     [Flags] public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2 }
     public sealed class Camera : Behaviour
     {
         public bool orthographic;
         public float orthographicSize = 5f, fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth;
         public Color backgroundColor;
-        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-        public int cullingMask = -1;
-        public RenderTexture targetTexture;
         public DepthTextureMode depthTextureMode;
-        public bool allowHDR, allowMSAA;
 
         public static Camera main
         {
@@ -204,7 +190,6 @@ namespace UnityEngine
             var local = new Vector3((v.x * 2f - 1f) * half.x, (v.y * 2f - 1f) * half.y, v.z);
             return transform.position + transform.rotation * local;
         }
-        public Vector3 ScreenToWorldPoint(Vector3 p) { return ViewportToWorldPoint(ScreenToViewportPoint(p)); }
         public Ray ViewportPointToRay(Vector3 v)
         {
             Vector3 near = ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane));
@@ -212,11 +197,8 @@ namespace UnityEngine
             return new Ray(near, far - near);
         }
         public Ray ScreenPointToRay(Vector3 p) { return ViewportPointToRay(ScreenToViewportPoint(p)); }
-        public void Render() { }
     }
 
-    public sealed class Light : Behaviour { public Color color = Color.white; public float intensity = 1f; public LightShadows shadows; }
-    public enum LightShadows { None, Hard, Soft }
 
     public static class Graphics
     {
@@ -265,15 +247,12 @@ namespace UnityEngine
         internal int hash;
         internal float time;
         public bool IsName(string name) { return hash == Animator.StringToHash(name); }
-        public int shortNameHash { get { return hash; } }
         public float length { get { return 1f; } }
         public float normalizedTime { get { return time / length; } }
     }
-    public class RuntimeAnimatorController : Object { }
     public class Animator : Behaviour
     {
         public float speed = 1f;
-        public RuntimeAnimatorController runtimeAnimatorController;
         [NonSerialized] public string statePlayed;
         [NonSerialized] public readonly List<string> triggersSet = new List<string>();
         [NonSerialized] float playedAt;
@@ -282,8 +261,6 @@ namespace UnityEngine
         public void Play(string stateName, int layer, float normalizedTime = 0f) { statePlayed = stateName; playedAt = Time.time; }
         public void SetTrigger(string name) { triggersSet.Add(name); }
         public void SetTrigger(int id) { triggersSet.Add("#" + id); }
-        public void ResetTrigger(string name) { triggersSet.Remove(name); }
-        public void SetBool(string name, bool value) { }
         public void SetFloat(string name, float value) { }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
@@ -293,7 +270,6 @@ namespace UnityEngine
     public abstract class StateMachineBehaviour : ScriptableObject
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
     public sealed class ParticleSystem : Component

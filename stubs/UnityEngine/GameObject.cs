@@ -106,7 +106,6 @@ namespace UnityEngine
             return all.FirstOrDefault(g => !g.destroyed && g.activeInHierarchy && g.name == name);
         }
         public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             return all.Where(g => !g.destroyed && g.activeInHierarchy && g.m_Tag == tag).ToArray();
@@ -174,11 +173,8 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
         public void StopCoroutine(IEnumerator routine) { PlayerLoop.StopCoroutines(this, routine); }
         public void StopAllCoroutines() { PlayerLoop.StopCoroutines(this, null); }
-        public void Invoke(string methodName, float time) { PlayerLoop.invokes.Add(new PlayerLoop.Timer { owner = this, method = methodName, at = Time.time + time, repeat = -1 }); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { PlayerLoop.invokes.Add(new PlayerLoop.Timer { owner = this, method = methodName, at = Time.time + time, repeat = repeatRate }); }
+        public void Invoke(string methodName, float time) { PlayerLoop.invokes.Add(new PlayerLoop.Timer { owner = this, method = methodName, at = Time.time + time }); }
         public void CancelInvoke() { PlayerLoop.invokes.RemoveAll(t => t.owner == this); }
         public void CancelInvoke(string methodName) { PlayerLoop.invokes.RemoveAll(t => t.owner == this && t.method == methodName); }
-        public bool IsInvoking(string methodName) { return PlayerLoop.invokes.Any(t => t.owner == this && t.method == methodName); }
-        public static void print(object message) { Debug.Log(message); }
     }
 }

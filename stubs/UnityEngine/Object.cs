@@ -21,7 +21,6 @@ namespace UnityEngine
             get { var c = this as Component; return c != null && c.gameObjectRaw != null ? c.gameObjectRaw.name : m_Name; }
             set { var c = this as Component; if (c != null && c.gameObjectRaw != null) c.gameObjectRaw.name = value; else m_Name = value; }
         }
-        public int GetInstanceID() { return instanceId; }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
         public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && destroyed); }
         public override int GetHashCode() { return instanceId; }

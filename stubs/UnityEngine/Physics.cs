@@ -12,19 +12,12 @@ namespace UnityEngine
         public bool isTrigger;
         internal virtual Bounds LocalBounds { get { return new Bounds(); } }
         public Bounds bounds { get { return Physics.WorldBounds(transform, LocalBounds); } }
-        public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
         internal bool Live { get { return enabled && !destroyed && gameObject.activeInHierarchy; } }
     }
     public sealed class BoxCollider : Collider
     {
         public Vector3 center, size = Vector3.one;
         internal override Bounds LocalBounds { get { return new Bounds(center, size); } }
-    }
-    public sealed class SphereCollider : Collider
-    {
-        public Vector3 center;
-        public float radius = 0.5f;
-        internal override Bounds LocalBounds { get { return new Bounds(center, Vector3.one * radius * 2f); } }
     }
     public sealed class MeshCollider : Collider
     {
@@ -45,15 +38,13 @@ namespace UnityEngine
     public sealed class Rigidbody : Component
     {
         public Vector3 velocity, angularVelocity;
-        public float mass = 1f, drag, angularDrag = 0.05f, maxAngularVelocity = 7f;
-        public bool isKinematic, useGravity = true;
+        public float mass = 1f, maxAngularVelocity = 7f;
         public RigidbodyConstraints constraints;
         [NonSerialized] public Vector3 torque, force;
         public void AddForce(Vector3 f) { force += f; }
         public void AddForce(Vector3 f, ForceMode mode) { force += f; }
         public void AddRelativeTorque(Vector3 t) { torque += t; }
         public void AddRelativeTorque(Vector3 t, ForceMode mode) { torque += t; }
-        public void AddTorque(Vector3 t) { torque += t; }
     }
 
     public struct RaycastHit
@@ -62,7 +53,6 @@ namespace UnityEngine
         public Vector3 point { get; internal set; }
         public float distance { get; internal set; }
         public Transform transform { get { return collider == null ? null : collider.transform; } }
-        public Rigidbody rigidbody { get { return collider == null ? null : collider.attachedRigidbody; } }
     }
 
     [Serializable]
@@ -79,8 +69,6 @@ namespace UnityEngine
         public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
         public static implicit operator LayerMask(int mask) { return new LayerMask { m_Mask = mask }; }
         public static int NameToLayer(string layerName) { return Array.IndexOf(names, layerName); }
-        public static string LayerToName(int layer) { return names[layer] ?? ""; }
-        public static int GetMask(params string[] layerNames) { return layerNames.Sum(n => NameToLayer(n) < 0 ? 0 : 1 << NameToLayer(n)); }
     }
 
     public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }

@@ -16,7 +16,6 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float unscaledTime { get { return (float)unscaled; } }
         public static float unscaledDeltaTime { get; internal set; }
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
         public static float timeSinceLevelLoad { get { return (float)(scaled - PlayerLoop.levelLoadTime); } }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
@@ -39,7 +38,7 @@ namespace UnityEngine
 
     static class PlayerLoop
     {
-        internal class Timer { public MonoBehaviour owner; public string method; public float at, repeat; }
+        internal class Timer { public MonoBehaviour owner; public string method; public float at; }
         internal static readonly List<Timer> invokes = new List<Timer>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<Object> pendingDestroys = new List<Object>();
@@ -117,9 +116,8 @@ namespace UnityEngine
             foreach (var t in invokes.ToArray())
             {
                 if (t.at > Time.time || !invokes.Contains(t)) continue;
-                if (t.repeat < 0) invokes.Remove(t); else t.at += Mathf.Max(t.repeat, 0.0001f);
+                invokes.Remove(t);
                 if (t.owner && t.owner.running) Send(t.owner, t.method);
-                else if (!t.owner) invokes.Remove(t);
             }
             foreach (var b in Behaviours()) if (b.running && b.started) Send(b, "LateUpdate");
 

@@ -18,7 +18,6 @@ namespace UnityEngine.Events
     {
         [NonSerialized] protected List<Delegate> listeners = new List<Delegate>();
         public void RemoveAllListeners() { listeners.Clear(); }
-        public int GetPersistentEventCount() { return 0; }
         protected void Call(params object[] args)
         {
             foreach (var l in listeners.ToArray()) l.DynamicInvoke(args);
@@ -52,7 +51,6 @@ namespace UnityEngine.EventSystems
     public class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem) { }
-        public GameObject selectedObject { get { return EventSystem.current?.currentSelectedGameObject; } }
     }
     public class PointerEventData : BaseEventData
     {
@@ -75,8 +73,6 @@ namespace UnityEngine.EventSystems
         public static EventSystem current { get; set; }
         [NonSerialized] GameObject selected;
         public GameObject currentSelectedGameObject { get { return selected; } }
-        public GameObject firstSelectedGameObject;
-        public bool sendNavigationEvents = true;
         void OnEnable() { if (current == null) current = this; }
         void OnDisable() { if (current == this) current = null; }
         public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) { SetSelectedGameObject(selected); }
@@ -103,7 +99,6 @@ namespace UnityEngine.UI
         public Material material;
         public bool raycastTarget = true;
         public RectTransform rectTransform { get { return transform as RectTransform; } }
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { color.a = alpha; }
     }
     public abstract class MaskableGraphic : Graphic { }
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
@@ -118,16 +113,12 @@ namespace UnityEngine.UI
         public enum Type { Simple, Sliced, Tiled, Filled }
         public Sprite sprite;
         public Type type;
-        public float fillAmount = 1f;
-        public bool preserveAspect;
     }
     public class RawImage : MaskableGraphic { public Texture texture; public Rect uvRect = new Rect(0, 0, 1, 1); }
     public struct Navigation
     {
         public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
         public Mode mode { get; set; }
-        public Selectable selectOnUp { get; set; }
-        public Selectable selectOnDown { get; set; }
         public Selectable selectOnLeft { get; set; }
         public Selectable selectOnRight { get; set; }
     }
@@ -135,7 +126,6 @@ namespace UnityEngine.UI
     {
         public Navigation navigation;
         public bool interactable = true;
-        public Graphic targetGraphic;
         public virtual void Select() { if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject); }
         public virtual void OnSelect(BaseEventData eventData) { }
         public virtual void OnDeselect(BaseEventData eventData) { }
@@ -150,39 +140,25 @@ namespace UnityEngine.UI
     }
     public class Toggle : Selectable
     {
-        [Serializable] public class ToggleEvent : UnityEvent<bool> { }
-        public ToggleEvent onValueChanged = new ToggleEvent();
-        [SerializeField] bool m_IsOn;
-        public bool isOn { get { return m_IsOn; } set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(value); } }
     }
     public class InputField : Selectable
     {
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
-        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
         public SubmitEvent onEndEdit = new SubmitEvent();
-        public OnChangeEvent onValueChanged = new OnChangeEvent();
         [SerializeField] string m_Text = "";
-        public string text { get { return m_Text; } set { m_Text = value ?? ""; onValueChanged.Invoke(m_Text); } }
-        public bool isFocused { get { return EventSystem.current != null && EventSystem.current.currentSelectedGameObject == gameObject; } }
-        public void ActivateInputField() { Select(); }
+        public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
     }
     public class ScrollRect : UIBehaviour
     {
         public float scrollSensitivity = 1f;
-        public RectTransform content;
-        public Vector2 normalizedPosition;
-        public float verticalNormalizedPosition;
     }
-    public class LayoutElement : UIBehaviour { public float minWidth, minHeight, preferredWidth, preferredHeight; }
-    public class Outline : UIBehaviour { public Color effectColor; }
 }
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
     public sealed class CanvasGroup : Component { public float alpha = 1f; public bool interactable = true, blocksRaycasts = true; }
     public sealed class CanvasRenderer : Component { public float alpha = 1f; public void SetAlpha(float alpha) { this.alpha = alpha; } public float GetAlpha() { return alpha; } }
-    public sealed class Canvas : Behaviour { public int sortingOrder; public RenderMode renderMode; public Camera worldCamera; public float scaleFactor = 1f; }
+    public sealed class Canvas : Behaviour { public float scaleFactor = 1f; }
 
     public class AsyncOperation : YieldInstruction
     {
@@ -203,8 +179,6 @@ namespace UnityEngine.SceneManagement
         internal static int handles;
         public string name { get; internal set; }
         public int handle { get; internal set; }
-        public int buildIndex { get { return -1; } }
-        public bool isLoaded { get { return name != null; } }
         public bool IsValid() { return name != null; }
         public GameObject[] GetRootGameObjects()
         {
