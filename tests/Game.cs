@@ -79,13 +79,6 @@ public static class Game
         for (int i = 0; i < fields.Length; i += 2) set(target, (string)fields[i], fields[i + 1]);
     }
 
-    static GameObject child(string name, Transform parent)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
-    }
-
     /// <summary>A new object with the component; an inactive one runs no Awake until it is shown.</summary>
     public static T part<T>(string name, bool active = true, Transform parent = null) where T : Component
     {
@@ -107,8 +100,8 @@ public static class Game
     /// <summary>Two skins under a wagon or its meshes, the first one shown as in the prefab.</summary>
     public static void skins(Transform parent)
     {
-        child("Skin 0", parent);
-        child("Skin 1", parent).SetActive(false);
+        child(parent, "Skin 0");
+        child(parent, "Skin 1").SetActive(false);
     }
 
     /// <summary>The "EventSystem" and the main camera (InputHandler picking the Interactable layer,
@@ -164,7 +157,7 @@ public static class Game
             var pick = part<PickTrain>("Pick", true, train.transform).gameObject;
             pick.layer = LayerMask.NameToLayer("Interactable");
             pick.AddComponent<BoxCollider>().size = new Vector3(2, 2, 2);
-            setAll(track, "closedDoor", child("Closed door", track.transform), "openDoor", child("Open door", track.transform));
+            setAll(track, "closedDoor", child(track, "Closed door"), "openDoor", child(track, "Open door"));
         }
         var panel = part<DepotTrainInfo>("Train info", false);
         setAll(panel.gameObject.AddComponent<Pop>(), "curve", linear, "onPop", new UnityEngine.Events.UnityEvent());
@@ -338,16 +331,6 @@ public static class Game
     public static CampaignWorld world(WorldId id)
     {
         return Object.FindObjectOfType<DropInWorlds>().getWorldForWorldId(id);
-    }
-
-    /// <summary>Clicks the middle of an object on the map: the mouse goes down and up over it.</summary>
-    public static void click(Component target)
-    {
-        Input.mousePosition = Camera.main.WorldToScreenPoint(target.transform.position);
-        Input.Set(0, true);
-        frames(1);
-        Input.Set(0, false);
-        frames(1);
     }
 
     /// <summary>Clicks a UI button as the EventSystem does.</summary>

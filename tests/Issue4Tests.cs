@@ -74,7 +74,7 @@ public class LevelSelectTests
         Data.data().setRating(new LevelId(WorldId.tutorialWorld, 1), Rating.oneStar);
         Data.data().setWorldUnlocked(WorldId.grasslandsWorld);
         visit();
-        Game.click(Game.world(WorldId.grasslandsWorld));
+        Game.tap(Game.world(WorldId.grasslandsWorld));
         Game.until(() => levelButtons().Length == 2 && levelButtons()[0].isSelected());
 
         var buttons = levelButtons();
@@ -161,7 +161,7 @@ public class LevelSelectTests
 
     static RegionUnlockButton select(WorldId id)
     {
-        Game.click(Game.world(id));
+        Game.tap(Game.world(id));
         return Object.FindObjectOfType<RegionUnlockButton>();
     }
 
@@ -259,7 +259,7 @@ public class LevelSelectTests
         Data.data().setRating(new LevelId(WorldId.tutorialWorld, 1), Rating.oneStar);
         var controller = visit();
         var chest = Game.world(WorldId.tutorialWorld).GetComponentInChildren<LevelSelectChest>();
-        Game.click(chest);
+        Game.tap(chest);
         Game.seconds(4);
         Assert.True(shown(chest, "openChest"));
         var screen = Game.find<Transform>(controller, "newPiecesUnlockedScreen");

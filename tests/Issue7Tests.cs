@@ -56,8 +56,6 @@ public class SettingsLanguagesAboutAndLoginTests : IDisposable
         return camera;
     }
 
-    static void click(Component button) { button.GetComponent<Button>().OnPointerClick(null); }
-
     static string scene() { Game.frames(1); return SceneManager.GetActiveScene().name; }
 
     static string log(Action action)
@@ -127,14 +125,14 @@ public class SettingsLanguagesAboutAndLoginTests : IDisposable
         popup.showResetData();
         Game.frames(1);
         Assert.Equal("5", accept.text);
-        click(accept);
+        Game.press(accept);
         Game.seconds(4.5f);
         Assert.Equal("1", accept.text);
-        click(accept);
+        Game.press(accept);
         Assert.Equal(100, Data.data().loadCoins());
         Game.seconds(1);
         Assert.Equal("Reset", accept.text);
-        click(accept);
+        Game.press(accept);
         Assert.Equal("Wait", scene());
         Assert.Equal(0, Game.restart().loadCoins());
         Assert.Contains("Quit", log(popup.quitGame));
@@ -218,7 +216,7 @@ public class SettingsLanguagesAboutAndLoginTests : IDisposable
         Assert.All(titles, t => Assert.DoesNotContain(null, t));
         Assert.Equal(new[] { "German", "Deutsch" }, titles[3]);
         Assert.Equal(new[] { "Russian", "РУССКИЙ" }, titles[9]);
-        click(buttons[3]);
+        Game.press(buttons[3]);
         Assert.Equal("Level select", scene());
         Assert.Equal("Deutsch", "settings language de".localized());
         Assert.Equal("No music", "settings sounds no music".localized());
@@ -271,8 +269,8 @@ public class SettingsLanguagesAboutAndLoginTests : IDisposable
         Assert.Equal(DepthTextureMode.None, camera.GetComponent<Camera>().depthTextureMode);
         Assert.Equal("Medium", value(SettingId.shadowResolution));
         foreach (var id in new[] { SettingId.antialias, SettingId.vsync, SettingId.ambientOcclusion, SettingId.colorblind, SettingId.fullscreen })
-            click(button(id));
-        for (int i = 0; i < 3; i++) click(button(SettingId.shadowResolution));
+            Game.press(button(id));
+        for (int i = 0; i < 3; i++) Game.press(button(SettingId.shadowResolution));
         Game.frames(3);
         Assert.Equal("None", value(SettingId.shadowResolution));
         Assert.Equal("30 Hz", value(SettingId.vsync));
@@ -285,12 +283,12 @@ public class SettingsLanguagesAboutAndLoginTests : IDisposable
         Assert.Equal((2, ShadowQuality.Disable, true), (QualitySettings.vSyncCount, QualitySettings.shadows, Screen.fullScreen));
         Assert.Equal(new Color(0.34509805f, 0.06666667f, 0.4117647f), purple.color);
 
-        click(button(SettingId.resolution));
+        Game.press(button(SettingId.resolution));
         Game.frames(1);
         Assert.False(general.gameObject.activeSelf);
         var choices = resolutions.GetComponentsInChildren<Button>();
         Assert.Equal(Screen.resolutions.Length, choices.Length);
-        click(choices.Single(b => b.GetComponentInChildren<Text>().text == "1920 x 1080"));
+        Game.press(choices.Single(b => b.GetComponentInChildren<Text>().text == "1920 x 1080"));
         Assert.True(general.gameObject.activeSelf);
         Assert.Equal("1920 x 1080", value(SettingId.resolution));
         Assert.Equal(1920, Screen.width);
