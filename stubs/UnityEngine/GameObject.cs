@@ -13,7 +13,6 @@ namespace UnityEngine
         internal static readonly List<GameObject> all = new List<GameObject>();
         [NonSerialized] internal readonly List<Component> components = new List<Component>();
         [NonSerialized] internal bool activeSelfRaw = true;
-        [NonSerialized] internal bool pendingAwake;
         [NonSerialized] internal SceneManagement.Scene sceneRaw;
         [NonSerialized] Transform m_Transform;
         [NonSerialized] string m_Tag = "Untagged";

@@ -103,13 +103,10 @@ namespace UnityEngine
                 for (int i = 0; i < p.Key.components.Count; i++)
                     Copier.CopyFields(p.Key.components[i], p.Value.components[i], map);
             root.name = source.name + " (Clone)";
-            if (parent != null)
-            {
-                root.transform.SetParent(parent, worldStays);
-            }
+            root.transform.SetParent(parent, worldStays);
             place?.Invoke(root.transform);
             root.SetSceneRecursive(parent != null ? parent.gameObject.scene : SceneManagement.SceneManager.GetActiveScene());
-            foreach (var p in pairs) { p.Value.pendingAwake = true; p.Value.activeSelfRaw = p.Key.activeSelf; }
+            foreach (var p in pairs) p.Value.activeSelfRaw = p.Key.activeSelf;
             root.Activate();
             return original is GameObject ? (Object)root : (Object)map[original];
         }
@@ -189,7 +186,7 @@ namespace UnityEngine
             object mapped;
             if (v is Object) return map.TryGetValue(v, out mapped) ? mapped : v;
             Type t = v.GetType();
-            if (t.IsPrimitive || t.IsEnum || v is string || v is Delegate) return v;
+            if (t.IsPrimitive || t.IsEnum || v is string || v is Delegate || t.IsValueType && t.Assembly == typeof(Object).Assembly) return v;
             if (v is Array a)
             {
                 var copy = Array.CreateInstance(t.GetElementType(), a.Length);
@@ -205,7 +202,6 @@ namespace UnityEngine
             if (t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly)
             {
                 object copy = t.IsValueType ? v : Activator.CreateInstance(t, true);
-                if (t.IsValueType && t.Assembly == typeof(Object).Assembly) return v;
                 CopyFields(v, copy, map);
                 return copy;
             }

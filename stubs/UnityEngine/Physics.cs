@@ -140,12 +140,13 @@ namespace UnityEngine
         internal static void SendTriggers()
         {
             var colliders = Object.FindObjectsOfType<Collider>().Where(c => c.Live).ToArray();
+            var bounds = colliders.Select(c => c.bounds).ToArray();
             var now = new HashSet<Tuple<Collider, Collider>>();
             for (int i = 0; i < colliders.Length; i++)
                 for (int j = i + 1; j < colliders.Length; j++)
                 {
                     Collider a = colliders[i], b = colliders[j];
-                    if ((a.isTrigger || b.isTrigger) && a.gameObject != b.gameObject && a.bounds.Intersects(b.bounds))
+                    if ((a.isTrigger || b.isTrigger) && a.gameObject != b.gameObject && bounds[i].Intersects(bounds[j]))
                         now.Add(Tuple.Create(a, b));
                 }
             foreach (var p in now) Send(p, touching.Contains(p) ? "OnTriggerStay" : "OnTriggerEnter");

@@ -45,11 +45,11 @@ namespace UnityEngine
         internal static readonly List<KeyValuePair<float, Object>> delayedDestroys = new List<KeyValuePair<float, Object>>();
         internal static double levelLoadTime;
         internal static string pendingScene;
-        static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
         internal static MethodInfo Method(Type type, string name)
         {
-            string key = type.FullName + ":" + name;
+            var key = (type, name);
             MethodInfo m;
             if (methods.TryGetValue(key, out m)) return m;
             for (Type t = type; t != null && m == null; t = t.BaseType)
@@ -58,17 +58,16 @@ namespace UnityEngine
             return methods[key] = m;
         }
 
-        internal static object Send(Component target, string message, object arg = null)
+        internal static void Send(Component target, string message, object arg = null)
         {
             var m = Method(target.GetType(), message);
-            if (m == null) return null;
+            if (m == null) return;
             try
             {
                 var result = m.Invoke(target, m.GetParameters().Length == 0 ? null : new[] { arg });
                 if (result is IEnumerator && target is MonoBehaviour) StartCoroutine((MonoBehaviour)target, (IEnumerator)result);
-                return result;
             }
-            catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
+            catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
         }
 
         internal static void SendToObject(GameObject go, string message, object arg)
