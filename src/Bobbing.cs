@@ -7,7 +7,7 @@ public class Bobbing : MonoBehaviour {
 
 	Vector3 initialRotation;
     
-	void Start () {
+	void Awake () {
 		initialRotation = transform.localEulerAngles;
 		zOnTap = transform.localEulerAngles.z;
 	}
@@ -45,7 +45,7 @@ public class Bobbing : MonoBehaviour {
 		transform.localEulerAngles = eulers;
 		sinceStartBob += Time.fixedDeltaTime;
 		if (sinceStartBob > bobTime * 2) {
-			// When the bob ends, the rotation captured in Start is restored.
+			// When the bob ends, the rotation captured in Awake is restored.
 			transform.localEulerAngles = initialRotation;
 		}
 	}

@@ -302,7 +302,6 @@ public class AnimationAndEffectTests
         var meshes = train.meshes.transform;
         meshes.localEulerAngles = new Vector3(10, 0, 5);
         var rest = meshes.localRotation;
-        meshes.gameObject.AddComponent<Bobbing>();
         Game.frames(1);
         Input.mousePosition = camera.WorldToScreenPoint(train.transform.position + new Vector3(0.3f, 0, 0));
         Input.Set(0, true);

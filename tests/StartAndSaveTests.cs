@@ -105,12 +105,13 @@ public class StartAndSaveTests
     public void steamGetsTheAchievementsAndStatsThatDataSets()
     {
         var data = Data.data();
-        var client = data.steam.client;
         data.setRatingForWorld(WorldId.grasslandsWorld, Rating.twoStars);
         data.setWorldUnlocked(WorldId.winterWorld);
         data.addFatalities(60);
-        data.addFatalities(60);
         data.levelCompleted(new LevelId(WorldId.winterWorld, 1));
+        data = Game.restart();
+        var client = data.steam.client;
+        data.addFatalities(60);
         data.levelCompleted(new LevelId(WorldId.winterWorld, 2));
 
         Assert.True(client.Achievements.IsUnlocked("complete_world_2"));

@@ -1,6 +1,7 @@
 // Stand-in for the Facepunch.Steamworks Steam client: always valid; remote storage keeps each file
 // in a folder on disk (STEAM_STORAGE_DIR, else a folder in the temp directory), so a save outlives
-// the process; achievements and stats keep what was set so it can be read back.
+// the process; achievements and stats are kept in the same folder, so a new Client, in this
+// process or the next, reads back what was set.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -47,15 +48,44 @@ namespace Facepunch.Steamworks
 
     public class Achievements
     {
-        readonly HashSet<string> unlocked = new HashSet<string>();
-        public bool Trigger(string identifier, bool apply = true) { unlocked.Add(identifier); return true; }
-        public bool IsUnlocked(string identifier) { return unlocked.Contains(identifier); }
+        public bool Trigger(string identifier, bool apply = true) { UserValues.Set("achievements", identifier, 1); return true; }
+        public bool IsUnlocked(string identifier) { return UserValues.Get("achievements", identifier) != 0; }
     }
 
     public class Stats
     {
-        readonly Dictionary<string, int> ints = new Dictionary<string, int>();
-        public bool Add(string name, int amount = 1, bool store = true) { ints[name] = GetInt(name) + amount; return true; }
-        public int GetInt(string name) { int v; return ints.TryGetValue(name, out v) ? v : 0; }
+        public bool Add(string name, int amount = 1, bool store = true) { UserValues.Set("stats", name, GetInt(name) + amount); return true; }
+        public int GetInt(string name) { return UserValues.Get("stats", name); }
+    }
+
+    // Steam keeps a player's stats and achievements from one start to the next: here as lines
+    // "name value" in a file of the remote storage folder, so a new Client reads back what was set.
+    static class UserValues
+    {
+        static string FileOf(string kind) { return Path.Combine(RemoteStorage.Folder, kind + ".steam-user"); }
+
+        static Dictionary<string, int> Read(string kind)
+        {
+            var values = new Dictionary<string, int>();
+            if (!File.Exists(FileOf(kind))) return values;
+            foreach (string line in File.ReadAllLines(FileOf(kind)))
+            {
+                int space = line.LastIndexOf(' ');
+                values[line.Substring(0, space)] = int.Parse(line.Substring(space + 1));
+            }
+            return values;
+        }
+
+        public static int Get(string kind, string name) { int v; return Read(kind).TryGetValue(name, out v) ? v : 0; }
+
+        public static void Set(string kind, string name, int value)
+        {
+            var values = Read(kind);
+            values[name] = value;
+            Directory.CreateDirectory(RemoteStorage.Folder);
+            var lines = new List<string>();
+            foreach (var pair in values) lines.Add(pair.Key + " " + pair.Value);
+            File.WriteAllLines(FileOf(kind), lines);
+        }
     }
 }
