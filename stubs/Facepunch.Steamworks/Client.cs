@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text;
 
 namespace Facepunch.Steamworks
 {
@@ -62,13 +63,12 @@ namespace Facepunch.Steamworks
     // "name value" in a file of the remote storage folder, so a new Client reads back what was set.
     static class UserValues
     {
-        static string FileOf(string kind) { return Path.Combine(RemoteStorage.Folder, kind + ".steam-user"); }
-
         static Dictionary<string, int> Read(string kind)
         {
             var values = new Dictionary<string, int>();
-            if (!File.Exists(FileOf(kind))) return values;
-            foreach (string line in File.ReadAllLines(FileOf(kind)))
+            byte[] bytes = new RemoteStorage().ReadBytes(kind + ".steam-user");
+            if (bytes == null) return values;
+            foreach (string line in Encoding.UTF8.GetString(bytes).Split('\n', StringSplitOptions.RemoveEmptyEntries))
             {
                 int space = line.LastIndexOf(' ');
                 values[line.Substring(0, space)] = int.Parse(line.Substring(space + 1));
@@ -82,10 +82,9 @@ namespace Facepunch.Steamworks
         {
             var values = Read(kind);
             values[name] = value;
-            Directory.CreateDirectory(RemoteStorage.Folder);
-            var lines = new List<string>();
-            foreach (var pair in values) lines.Add(pair.Key + " " + pair.Value);
-            File.WriteAllLines(FileOf(kind), lines);
+            var text = new StringBuilder();
+            foreach (var pair in values) text.Append(pair.Key).Append(' ').Append(pair.Value).Append('\n');
+            new RemoteStorage().WriteBytes(kind + ".steam-user", Encoding.UTF8.GetBytes(text.ToString()));
         }
     }
 }
