@@ -43,7 +43,7 @@ public class Bobbing : MonoBehaviour {
 		var eulers = transform.localEulerAngles;
 		eulers.z = zOnTap + bobAngle * bobPct * bobDir;
 		transform.localEulerAngles = eulers;
-		sinceStartBob += Time.fixedDeltaTime;
+		sinceStartBob += Time.deltaTime;
 		if (sinceStartBob > bobTime * 2) {
 			// When the bob ends, the rotation captured in Awake is restored.
 			transform.localEulerAngles = initialRotation;

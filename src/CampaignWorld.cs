@@ -100,9 +100,9 @@ public sealed class CampaignWorld : MonoBehaviour, Interactable
         dropAnimation.duration = duration;
         dropAnimation.perform(dropAnimation.delay, false);
 
-        if (chest is null) return;
+        if (chest == null) return;
         var pop = chest.GetComponent<Pop>();
-        if (pop is null) return;
+        if (pop == null) return;
 
         pop.perform(delay + duration + 0.5f, false);
     }
@@ -122,7 +122,7 @@ public sealed class CampaignWorld : MonoBehaviour, Interactable
 
     public void setSelected(bool selected)
     {
-        if (selectionOutline is null)
+        if (selectionOutline == null)
             return;
 
         selectionOutline.SetActive(selected);

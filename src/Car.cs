@@ -40,8 +40,8 @@ public class Car : Train {
 
             var before = toPoint.previous;
             var after = toPoint.next;
-            if (before is null) fromPoint = after;
-            else if (after is null) fromPoint = before;
+            if (before == null) fromPoint = after;
+            else if (after == null) fromPoint = before;
             else
             {
                 var extended = transform.position + (transform.forward * 1000.0f);
@@ -56,7 +56,7 @@ public class Car : Train {
             // Only attaches when no toPoint is set yet. "right" uses the Right lane, "left" the
             // Left lane, and anything else picks one at random. The road must have those children,
             // each holding "Cube 01" and "Cube 02".
-            if (toPoint is null)
+            if (toPoint == null)
             {
                 var newRoad = findClosestRoad(mode);
                 bool leftSide;

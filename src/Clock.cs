@@ -48,9 +48,10 @@ public class Clock : MonoBehaviour {
 			_start = start;
 			_end = end;
 
-			// An empty or inverted range drops the mesh entirely; updateMesh makes a new one once
-			// the range is valid again.
+			// An empty or inverted range destroys the mesh; updateMesh makes a new one once the
+			// range is valid again.
 			if (start >= end) {
+				Destroy(meshFilter.sharedMesh);
 				meshFilter.sharedMesh = null;
 				return;
 			}

@@ -159,8 +159,8 @@ public class CombineStatic : MonoBehaviour
 		{
 			cim = getCombineInstance(material, matName, ms);
 			// Keeps each combined mesh under the 16-bit index limit; a full bucket overflows to
-			// name-2, name-2-2 and so on.
-			if (cim.vertexCount + vertsInMesh < 32767)
+			// name-2, name-2-2 and so on. A mesh over the limit takes an empty bucket alone.
+			if (cim.vertexCount == 0 || cim.vertexCount + vertsInMesh < 32767)
 			{
 				break;
 			}

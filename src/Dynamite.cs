@@ -22,7 +22,7 @@ public class Dynamite : MonoBehaviour
     {
         counter += Time.deltaTime;
 
-        if (counter > threshhold)
+        while (counter > threshhold)
         {
             counter -= threshhold;
             // Rolls on 0 to 100 while fireChance is limited to 0 to 1, so fireChance is a percent

@@ -126,6 +126,7 @@ public sealed class GreyifyAnimation : MonoBehaviour
             if (materials[i] == null)
             {
                 Debug.Log("Missing material", renderer.gameObject);
+                continue;
             }
 
             materials[i] = getInstantiatedMaterial(replacements, materials[i]);
@@ -136,7 +137,7 @@ public sealed class GreyifyAnimation : MonoBehaviour
 
     private Material getInstantiatedMaterial(List<MaterialReplacement> replacements, Material material)
     {
-        // Linear search; a null original is matched and passed on like any other entry.
+        // Linear search over the originals met so far.
         for (int i = 0; i < replacements.Count; i++)
         {
             if (replacements[i].original == material)

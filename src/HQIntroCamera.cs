@@ -14,9 +14,8 @@ public class HQIntroCamera : MonoBehaviour
 
         for (int i = 0; i < steps; i++)
         {
-            // Progress runs from 0 to (steps-1)/steps, so with 50 steps the camera stops at 98% of
-            // the way, not on the target.
-            float progress = (float)i / (float)steps;
+            // Progress runs from 1/steps to 1, so the last step lands on the target.
+            float progress = (float)(i + 1) / (float)steps;
 
             transform.position = Vector3.Lerp(start, to, progress);
 

@@ -61,7 +61,8 @@ public class InputHandler : MonoBehaviour
     {
         if (!interactionEnabled)
         {
-            isPanning = false;
+            // The field, not the property, so a block that turned the event system off stays.
+            _isPanning = false;
 
             return;
         }

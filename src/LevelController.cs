@@ -182,7 +182,7 @@ public sealed class LevelController : MonoBehaviour
 
         if(Debug.isDebugBuild)
         {
-            if(Input.GetKey("w") && Input.GetKey("i") && Input.GetKey("n"))
+            if(!hasEnded && Input.GetKey("w") && Input.GetKey("i") && Input.GetKey("n"))
             {
                 winLevel(Rating.threeStars);
             }     

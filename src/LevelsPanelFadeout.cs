@@ -42,10 +42,11 @@ public class LevelsPanelFadeout : MonoBehaviour
 		topScreen.transform.SetAsLastSibling();
 
 		float startTime = Time.time;
+		float startUnscaledTime = Time.unscaledTime;
 
-		// Frame cap as a safety bound: at duration 2 that is 240 iterations, double the frames of
-		// 2 s at 60 fps, so the loop ends even if progress never reaches 1.
-		for (int i = 0; i < duration * 60 * 2; i++) {
+		// Cap as a safety bound: twice duration in real time, whatever the frame rate, so the loop
+		// ends even if progress never reaches 1.
+		while (Time.unscaledTime - startUnscaledTime < duration * 2) {
 			float progress = Mathf.Clamp01((Time.time - startTime) / duration);
 
 			bool finished = fadeoutUpdate(progress, zoomObjects, bottomScreen, topScreen);

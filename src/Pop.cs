@@ -66,11 +66,11 @@ public class Pop : MonoBehaviour
 
 	private void OnEnable()
 	{
-		// Recaptured on every enable. With useInitialScale, an object enabled at scale zero keeps
-		// zero.
+		// Recaptured on every enable. With useInitialScale, a zero scale left by a pop-out keeps
+		// the scale captured before it.
 		if (useInitialScale)
 		{
-			initialScale = transform.localScale;
+			if (transform.localScale.magnitude >= 0.001f) initialScale = transform.localScale;
 		} else
 		{
 			initialScale = Vector3.one;

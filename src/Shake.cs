@@ -32,14 +32,12 @@ public class Shake: MonoBehaviour {
 	private void Awake()
 	{
 		transform = GetComponent<Transform>();
+		// The rest position is taken in Awake, so a perform from OnEnable measures from it.
+		startPosition = transform.localPosition;
 	}
 
 	private void Start()
 	{
-		// The rest position is taken in Start, so a perform before Start measures from the zero
-		// vector.
-		startPosition = transform.localPosition;
-
 		if( trigger == Trigger.Start )
 		{
 			perform(delay);

@@ -117,7 +117,7 @@ public class Station : MonoBehaviour {
 
 	Vector3 randomPlatformPosition()
 	{
-		Transform platform = platforms[(int)(UnityEngine.Random.value * platforms.Count())];
+		Transform platform = platforms[UnityEngine.Random.Range(0, platforms.Count())];
 		Vector3 localTarget = platform.localPosition + new Vector3(UnityEngine.Random.Range(-0.5f, 0.5f) * platform.transform.localScale.x,
 			UnityEngine.Random.Range(-0.5f, 0.5f) * platform.transform.localScale.y,
 			UnityEngine.Random.Range(-0.5f, 0.5f) * platform.transform.localScale.z);

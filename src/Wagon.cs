@@ -94,7 +94,7 @@ public class Wagon : MonoBehaviour
 		Material[] materials = mesh.sharedMaterials;
 		for (int i = 0; i < materials.Length; i++) {
 			if (materials[i] == null) Debug.Log("Missing material!", mesh.gameObject);
-			if (materials[i].name.StartsWith("Variable")) {
+			else if (materials[i].name.StartsWith("Variable")) {
 				materials[i] = material;
 				break;
 			}
@@ -107,7 +107,7 @@ public class Wagon : MonoBehaviour
 		Material[] materials = mesh.sharedMaterials;
 		for (int i = 0; i < materials.Length; i++) {
 			if (materials[i] == null) Debug.Log("Missing material!", mesh.gameObject);
-			if (materials[i].name.StartsWith("Variable")) {
+			else if (materials[i].name.StartsWith("Variable")) {
 				materials[i] = material;
 				break;
 			}
@@ -402,7 +402,8 @@ public class Wagon : MonoBehaviour
 				particles.gameObject.SetActive(true);
 			} else {
 				Dispatch.after(this, 0.5f, () => {
-					particles.gameObject.SetActive(false);
+					// Brakes applied again within the half second keep their particles.
+					if (brakeParticlesEnabled == false) particles.gameObject.SetActive(false);
 				});
 			}
 

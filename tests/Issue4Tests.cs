@@ -91,6 +91,8 @@ public class LevelSelectTests
         Game.seconds(3);
         Assert.Equal("Level select", SceneManager.GetActiveScene().name);
         enter(buttons[0]);
+        Game.frames(300, 1 / 240f);
+        Assert.Equal("Level select", SceneManager.GetActiveScene().name);
         Game.until(() => SceneManager.GetActiveScene().name != "Level select");
         Assert.Equal("world 2-1", SceneManager.GetActiveScene().name);
     }
@@ -148,7 +150,15 @@ public class LevelSelectTests
         data.setRating(new LevelId(WorldId.grasslandsWorld, 1), Rating.threeStars);
         var controller = backFromWinning(2, Rating.twoStars);
         var screen = Game.find<Transform>(controller, "ui/worldCompleteScreen");
-        Game.until(() => screen.gameObject.activeSelf);
+        var input = Camera.main.GetComponent<InputHandler>();
+        var events = Object.FindObjectOfType<UnityEngine.EventSystems.EventSystem>();
+        bool clickableWhileBlocked = false;
+        Game.until(() =>
+        {
+            clickableWhileBlocked |= !input.interactionEnabled && events.enabled;
+            return screen.gameObject.activeSelf;
+        });
+        Assert.False(clickableWhileBlocked);
 
         var trophy = Game.find<MeshRenderer>(Game.world(WorldId.grasslandsWorld).trophy, "trophy");
         Assert.True(trophy.gameObject.activeSelf);

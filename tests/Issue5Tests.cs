@@ -99,6 +99,12 @@ public class Issue5Tests
         Assert.False(placement.canPlaceTrack(straight, new Vector3(3, 0, 0.5f), 0, false));
         Assert.True(placement.canPlaceTrack(straight, new Vector3(3.5f, 0, 0), 0, false));
         Assert.True(placement.canPlaceTrack(straight, new Vector3(1, 0, 0), 90, false));
+        var x2 = Object.Instantiate(straight);
+        x2.name = "Track - Straight x2";
+        var semi = Object.Instantiate(straight);
+        semi.name = "Track - Straight Semi";
+        e.tracks.addPiece(new PieceInstance(x2) { position = new Vector3(6, 0, 0) });
+        Assert.False(placement.canPlaceTrack(semi, new Vector3(6, 0, 0.5f), 0, false));
     }
 
     [Fact]
@@ -278,8 +284,8 @@ public class Issue5Tests
         frames(1);
         Assert.False(e.input.enabled);
         Assert.Equal("Level editor", tips.GetComponent<Text>().text);
-        Assert.Equal(1202, go.transform.childCount);
-        Assert.Equal(new Vector3(-99.75f, 0.01f, -199.75f), go.GetComponentInChildren<LineRenderer>().positions[0]);
+        Assert.Equal(1602, go.transform.childCount);
+        Assert.Equal(new Vector3(-199.75f, 0.01f, -199.75f), go.GetComponentInChildren<LineRenderer>().positions[0]);
         Assert.True(music.GetComponent<AudioSource>().isPlaying);
 
         keys(KeyCode.H);

@@ -1,6 +1,7 @@
 // Issue 9: the animation and effect components run by themselves from their engine messages or
 // from the calls the screens make, one scene-like setup per group.
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -134,6 +135,22 @@ public class AnimationAndEffectTests
         Assert.Equal(Vector3.one, pop.transform.localScale);
         pop.setObjectActive(false, false);
         Assert.False(pop.gameObject.activeSelf);
+
+        var badge = inactive<Pop>("Badge");
+        Game.set(badge, "onPop", new UnityEvent());
+        Game.set(badge, "curve", linear);
+        Game.set(badge, "inverseCurve", AnimationCurve.Linear(0, 1, 1, 0));
+        Game.set(badge, "useInitialScale", true);
+        trigger(badge, "OnEnable");
+        badge.transform.localScale = Vector3.one * 2;
+        badge.gameObject.SetActive(true);
+        Game.frames(1);
+        badge.setObjectActive(false);
+        Game.seconds(0.6f);
+        Assert.False(badge.gameObject.activeSelf);
+        badge.setObjectActive(true);
+        Game.seconds(0.6f);
+        Assert.Equal(Vector3.one * 2, badge.transform.localScale);
 
         var pulse = inactive<Pulse>("Chest glow");
         trigger(pulse, "Start");
@@ -276,8 +293,10 @@ public class AnimationAndEffectTests
         var hills = new[] { block("Hill", grass, scenery, new Vector3(2, 0, 0)), block("Hill", grass, scenery, new Vector3(-2, 0, 5)) };
         var stone = block("Stone", rock, scenery, new Vector3(0, 0, 3));
         var sunk = block("Sunk", grass, scenery, new Vector3(0, -5, 0));
+        var cliff = block("Cliff", rock, scenery, new Vector3(0, 0, 8));
+        cliff.GetComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new Vector3[40000] };
         var train = block("Train", grass, null, Vector3.zero);
-        foreach (var r in new[] { hills[0], hills[1], stone, sunk }) r.gameObject.layer = 14;
+        foreach (var r in new[] { hills[0], hills[1], stone, sunk, cliff }) r.gameObject.layer = 14;
         var depot = new GameObject("Depot").AddComponent<DepotController>();
         depot.transform.position = new Vector3(10, 0, 0);
         Game.set(depot, "tracks", new DepotTrack[0]);
@@ -290,7 +309,8 @@ public class AnimationAndEffectTests
         Assert.Equal(6, vertices.Length);
         Assert.Equal(depot.transform.InverseTransformPoint(hills[1].transform.TransformPoint(new Vector3(0, 0, 0.5f))), vertices[5]);
         Assert.Equal(3, depot.transform.Find("Combined mesh for Rock").GetComponent<MeshFilter>().sharedMesh.vertices.Length);
-        Assert.False(hills[0].enabled || hills[1].enabled || stone.enabled || sunk.enabled);
+        Assert.Equal(40000, depot.GetComponentsInChildren<MeshFilter>().Last().sharedMesh.vertices.Length);
+        Assert.False(hills[0].enabled || hills[1].enabled || stone.enabled || sunk.enabled || cliff.enabled);
         Assert.True(train.enabled);
     }
 
@@ -317,8 +337,10 @@ public class AnimationAndEffectTests
         Assert.InRange(tilt, 20f, 25.01f);
         Assert.Equal(rest, meshes.localRotation);
 
-        var rig = new GameObject("Camera rig").AddComponent<Shake>();
+        var rig = inactive<Shake>("Camera rig");
+        trigger(rig, "OnEnable");
         rig.transform.localPosition = new Vector3(0, 5, 0);
+        rig.gameObject.SetActive(true);
         var trophy = new GameObject("Trophy").AddComponent<FastSpin>();
         Game.set(trophy, "curve", linear);
         var wheel = new GameObject("Wheel").AddComponent<Spinning>();

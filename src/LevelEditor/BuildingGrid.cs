@@ -17,9 +17,8 @@ namespace LevelEditor {
         }
 
         void Awake() {
-            // Lines run from -100 to 200 in 0.5 steps, 601 per axis, while each line spans -200 to
-            // 200, so the grid is not centered.
-            for (var x = -1 * LINE_LENGTH / 2; x <= LINE_LENGTH; x += GRID_SIZE) {
+            // Lines run from -200 to 200 in 0.5 steps, 801 per axis, as far as each line spans.
+            for (var x = -1 * LINE_LENGTH; x <= LINE_LENGTH; x += GRID_SIZE) {
                 var start = new Vector3 {
                     x = x + gridOffsetX,
                     y = 0.01f,
@@ -34,7 +33,7 @@ namespace LevelEditor {
                 drawLine(start, end);
             }
 
-            for (var z = -1 * LINE_LENGTH / 2; z <= LINE_LENGTH; z += GRID_SIZE) {
+            for (var z = -1 * LINE_LENGTH; z <= LINE_LENGTH; z += GRID_SIZE) {
                 var start = new Vector3 {
                     x = -1 * LINE_LENGTH + gridOffsetX,
                     y = 0.01f,

@@ -231,14 +231,13 @@ namespace LevelEditor {
 
                 var audioHandler = levelControl.GetComponentInChildren<AudioHandler>();
                 audioHandler.playMusic(level.theme.music,looping: true);
-                // If no object is tagged Music this returns early, and onPlayModeChange is not
-                // raised for entering play mode.
+                // Objects tagged Music, if any, follow the sound setting.
                 var musics = GameObject.FindGameObjectsWithTag("Music");
-                if(musics.Length == 0)
-                    return;
-                foreach(var musicObject in musics) {
-                    var musicAS = musicObject.GetComponent<AudioSource>();
-                    musicAS.enabled = Preferences.soundsEnabled == Preferences.SoundSetting.on;
+                if(musics.Length > 0) {
+                    foreach(var musicObject in musics) {
+                        var musicAS = musicObject.GetComponent<AudioSource>();
+                        musicAS.enabled = Preferences.soundsEnabled == Preferences.SoundSetting.on;
+                    }
                 }
             }
 

@@ -56,7 +56,7 @@ namespace LevelEditor {
         }
 
         private void setThumbnail(Texture2D texture, bool flipped = false) {
-            Sprite thumb = Sprite.Create(texture, new Rect(0f, 0f, piece.thumbnail.width, piece.thumbnail.height), new Vector2(piece.thumbnail.width / 2, piece.thumbnail.height / 2));
+            Sprite thumb = Sprite.Create(texture, new Rect(0f, 0f, piece.thumbnail.width, piece.thumbnail.height), new Vector2(0.5f, 0.5f));
             thumbnail.sprite = thumb;
             if (flipped) {
                 thumbnail.rectTransform.localScale = new Vector3(-1, 1, 1);

@@ -93,6 +93,7 @@ namespace LevelEditor {
             timeLimitField.text = level.properties.timeLimit.ToString();
 
             List<string> pieceBundles = Data.data().getSaveFile().pieceBundlesUnlocked;
+            this.selectedButton = null;
             foreach (ThemeButtonUI button in themeButtons) {
                 if (!pieceBundles.Contains(button.theme.id)) {
                     button.setLocked();
@@ -107,6 +108,8 @@ namespace LevelEditor {
             // if no theme was pre-selected
             if (selectedButton == null) {
                 this.selectedButton = themeButtons[0]; // select first theme
+                selectedButton.select();
+                level.theme = selectedButton.theme;
             }
 
         }

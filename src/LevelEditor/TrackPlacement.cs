@@ -164,11 +164,13 @@ namespace LevelEditor
                         length2 = -0.25f;
                     }
                 }
+                // Likewise a new semi above the other piece reaches -0.25 in place of length1, and the
+                // other piece keeps its own length.
                 if (piece.name == "Track - Straight Semi")
                 {
                     if ((rotatedAxis ? tupleInstance.position.x : tupleInstance.position.z) < (rotatedAxis ? position.x : position.z))
                     {
-                        length2 = -0.25f;
+                        length2 -= length1 + 0.25f;
                     }
                 }
                 // Overlap happens when the centres are closer than the sum of the lengths, for
