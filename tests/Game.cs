@@ -562,7 +562,7 @@ public static class Game
     static Fade fade(GameObject parent) { return node("Fade", parent.transform).add<Fade>(); }
 
     /// <summary>A pop that plays when its object is enabled and disables it after popping out.</summary>
-    static Pop pop(GameObject go) { return go.add<Pop>("trigger", 2, "onPop", new UnityEngine.Events.UnityEvent(), "curve", AnimationCurve.Linear(0, 0, 1, 1), "inverseCurve", AnimationCurve.Linear(0, 1, 1, 0)); }
+    public static Pop pop(GameObject go) { return go.add<Pop>("trigger", 2, "onPop", new UnityEngine.Events.UnityEvent(), "curve", AnimationCurve.Linear(0, 0, 1, 1), "inverseCurve", AnimationCurve.Linear(0, 1, 1, 0)); }
 
     /// <summary>The level controller prefab that play mode copies: a LevelController in editor mode with its game canvas.</summary>
     static LevelController levelControllerPrefab()

@@ -136,12 +136,8 @@ public class AnimationAndEffectTests
         pop.setObjectActive(false, false);
         Assert.False(pop.gameObject.activeSelf);
 
-        var badge = inactive<Pop>("Badge");
-        Game.set(badge, "onPop", new UnityEvent());
-        Game.set(badge, "curve", linear);
-        Game.set(badge, "inverseCurve", AnimationCurve.Linear(0, 1, 1, 0));
+        var badge = Game.pop(inactive<Pop>("Badge").gameObject);
         Game.set(badge, "useInitialScale", true);
-        trigger(badge, "OnEnable");
         badge.transform.localScale = Vector3.one * 2;
         badge.gameObject.SetActive(true);
         Game.frames(1);

@@ -233,11 +233,9 @@ namespace LevelEditor {
                 audioHandler.playMusic(level.theme.music,looping: true);
                 // Objects tagged Music, if any, follow the sound setting.
                 var musics = GameObject.FindGameObjectsWithTag("Music");
-                if(musics.Length > 0) {
-                    foreach(var musicObject in musics) {
-                        var musicAS = musicObject.GetComponent<AudioSource>();
-                        musicAS.enabled = Preferences.soundsEnabled == Preferences.SoundSetting.on;
-                    }
+                foreach(var musicObject in musics) {
+                    var musicAS = musicObject.GetComponent<AudioSource>();
+                    musicAS.enabled = Preferences.soundsEnabled == Preferences.SoundSetting.on;
                 }
             }
 
