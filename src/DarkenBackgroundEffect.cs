@@ -42,6 +42,13 @@ public sealed class DarkenBackgroundEffect : MonoBehaviour {
 		compositeMaterial   = new Material(compositeShader);
 	}
 	
+	private void OnDisable() {
+		// OnEnable makes the buffer and materials again.
+		Destroy(silhouetteBuffer);
+		Destroy(silhouetteMaterial);
+		Destroy(compositeMaterial);
+	}
+	
 	#endregion
 	
 	

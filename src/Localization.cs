@@ -64,7 +64,7 @@ class LocalizationParser
 
 			while ((i = line.IndexOf("/*")) >= 0) {
 				int j;
-				if ((j = line.IndexOf("*/")) >= 0) {
+				if ((j = line.IndexOf("*/", i + "/*".Length)) >= 0) {
 					line = line.Substring(0, i) + line.Substring(j + "*/".Length);
 				} else {
 					line = line.Substring(0, i);

@@ -49,6 +49,14 @@ public sealed class OutlineEffect : MonoBehaviour {
 		compositeMaterial.SetColor("_Color", outlineColor);
 	}
 
+	private void OnDisable() {
+		// OnEnable makes them again. The composite material stays, because setColor is also
+		// called while the effect is off.
+		Destroy(outlineBuffer);
+		Destroy(silhouetteMaterial);
+		Destroy(outlineMaterial);
+	}
+
 	public void setColor(Color color) {
 		compositeMaterial.SetColor("_Color", color);
 	}

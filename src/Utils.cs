@@ -10,7 +10,7 @@ public static class Utils
 	public static int minIndexWhere<T>(this IEnumerable<T> list, Func<T, T, bool> isSmallerThan)
 	{
 		var enumerator = list.GetEnumerator();
-		enumerator.MoveNext();
+		if (!enumerator.MoveNext()) return 0;
 		var minimum = enumerator.Current;
 		var minimumIndex = 0;
 		var index = 1;

@@ -211,7 +211,7 @@ public class WorldController : MonoBehaviour
     }
 
     /// <summary>
-    /// Reports only the first world whose rating rose above its stored rating and is above oneStar.
+    /// Reports only the first world whose rating rose above its stored rating and is at least oneStar.
     /// </summary>
     public WorldWithRating? checkForTrophy()
     {
@@ -222,7 +222,7 @@ public class WorldController : MonoBehaviour
             var world = worlds[i];
             var oldWorldRating = Data.data().ratingForWorld(world);
             var newWorldRating = calculateRatingForWorld(world);
-            if (newWorldRating > Rating.oneStar && newWorldRating > oldWorldRating) {
+            if (newWorldRating >= Rating.oneStar && newWorldRating > oldWorldRating) {
                 // Atleast one level is completed with atleast one star.
                 return new WorldWithRating() { world = world, rating = newWorldRating };
             }

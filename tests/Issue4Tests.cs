@@ -298,6 +298,7 @@ public class LevelSelectTests
         data.setRating(new LevelId(WorldId.grasslandsWorld, 1), Rating.threeStars);
         data.setRating(new LevelId(WorldId.grasslandsWorld, 2), Rating.oneStar);
         Game.levelSelect();
+        Assert.Equal(Rating.oneStar, data.worldController.checkForTrophy()?.rating);
         var holder = new GameObject("Trophies");
         holder.SetActive(false);
         var worldTrophy = Game.set(Game.add<WorldTrophy>(holder.transform, "World trophy", typeof(MeshRenderer)), "world", WorldId.grasslandsWorld);

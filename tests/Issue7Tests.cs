@@ -229,6 +229,13 @@ public class SettingsLanguagesAboutAndLoginTests : IDisposable
         Game.restart();
         forgetLanguage();
         Assert.Equal(SystemLanguage.German, LocalizationManager.get().getCurrentLocalization().language);
+
+        // A comment end before a comment start on one line: the comment runs on to the next line.
+        Resources.Register("comments", new TextAsset("\"smile\" \"*/:)\" /* note\n*/\"wink\" \";)\""));
+        var parse = System.Threading.Tasks.Task.Run(() => (Localization)typeof(Localization).Assembly.GetType("LocalizationParser")
+            .GetMethod("parseLanguageFile").Invoke(null, new object[] { "comments", SystemLanguage.English }));
+        Assert.True(parse.Wait(5000));
+        Assert.Equal(new[] { "*/:)", ";)" }, new[] { "smile", "wink" }.Select(parse.Result.localizedString));
     }
 
     [Fact]

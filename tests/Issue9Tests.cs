@@ -267,16 +267,20 @@ public class AnimationAndEffectTests
 
         var darken = camera.gameObject.AddComponent<DarkenBackgroundEffect>();
         darken.enabled = false;
+        var buffer = (RenderTexture)Game.get(outline, "outlineBuffer");
         var animation = new GameObject("Level select").AddComponent<AnimateBackgroundDarken>();
         animation.StartCoroutine(animation.animate(world.gameObject, false));
         Game.frames(60);
         Assert.True(darken.enabled);
         Assert.False(outline.enabled);
+        Assert.False(buffer);
         Assert.Same(world.gameObject, darken.target);
-        Assert.Equal(59 / 60f * 0.5f, ((Material)Game.get(darken, "compositeMaterial")).GetFloat("_Amount"), 4);
+        var composite = (Material)Game.get(darken, "compositeMaterial");
+        Assert.Equal(59 / 60f * 0.5f, composite.GetFloat("_Amount"), 4);
         animation.StartCoroutine(animation.animate(world.gameObject, true));
-        Game.frames(60);
+        Game.frames(61);
         Assert.False(darken.enabled);
+        Assert.False(composite);
         Assert.True(outline.enabled);
     }
 
