@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Engine = System.Linq.Enumerable;
 
 public sealed class GameIntroScreen : MonoBehaviour {
 

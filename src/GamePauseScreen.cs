@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Engine = System.Linq.Enumerable;
 
 public sealed class GamePauseScreen : MonoBehaviour {
 

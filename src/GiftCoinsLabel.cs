@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Engine = System.Linq.Enumerable;
 
 [RequireComponent (typeof (NumberLabel))]
 public class GiftCoinsLabel : MonoBehaviour

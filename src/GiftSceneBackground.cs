@@ -1,5 +1,4 @@
 using UnityEngine;
-using Engine = System.Linq.Enumerable;
 
 public class GiftSceneBackground : MonoBehaviour
 {
