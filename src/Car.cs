@@ -59,12 +59,12 @@ public class Car : Train {
             if (toPoint == null)
             {
                 var newRoad = findClosestRoad(mode);
-                bool leftSide;
-                if (roadSide == "right") leftSide = true;
-                else if (roadSide == "left") leftSide = false;
-                else leftSide = Random.value > 0.5f;
+                bool rightSide;
+                if (roadSide == "right") rightSide = true;
+                else if (roadSide == "left") rightSide = false;
+                else rightSide = Random.value > 0.5f;
 
-                if (leftSide)
+                if (rightSide)
                 {
                     var roodDir = newRoad.transform.Find("Right");
 

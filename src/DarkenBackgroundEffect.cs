@@ -85,10 +85,10 @@ public sealed class DarkenBackgroundEffect : MonoBehaviour {
 	}
 
 	private void drawMeshes() {
-		MeshFilter[] renderers  = target.GetComponentsInChildren<MeshFilter>();
+		MeshFilter[] meshFilters  = target.GetComponentsInChildren<MeshFilter>();
 		
-		for (int rIdx = 0, rLen = renderers.Length; rIdx != rLen; ++rIdx) {
-			MeshFilter meshFilter   = renderers[rIdx];
+		for (int rIdx = 0, rLen = meshFilters.Length; rIdx != rLen; ++rIdx) {
+			MeshFilter meshFilter   = meshFilters[rIdx];
 			var renderer            = meshFilter.GetComponent<Renderer>();
 			
 			// Meshes tagged DontOutline, or lacking an enabled renderer, stay out of the

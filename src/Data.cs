@@ -168,10 +168,10 @@ public class Data : MonoBehaviour
 
     public void didUpdate()
     {
-        DepotController trainsController = UnityEngine.Object.FindObjectOfType<DepotController>();
-        if (trainsController != null)
+        DepotController depotController = UnityEngine.Object.FindObjectOfType<DepotController>();
+        if (depotController != null)
         {
-            trainsController.updateTrains();
+            depotController.updateTrains();
         }
     }
 

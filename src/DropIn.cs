@@ -70,8 +70,8 @@ public class DropIn : MonoBehaviour
 	void updatePosition (float time)
 	{
 		time = Mathf.Max (Time.timeSinceLevelLoad - time, 0);
-		float alpha = curve.Evaluate(time / duration);
-		rectTransform.localPosition = startPosition - new Vector3(0, 100 - alpha * 100, 0);
+		float progress = curve.Evaluate(time / duration);
+		rectTransform.localPosition = startPosition - new Vector3(0, 100 - progress * 100, 0);
 	}
 
 	

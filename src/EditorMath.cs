@@ -52,13 +52,13 @@ public static class EditorMath
     /// </summary>
     public static Vector3 snapVectorToGrid(this Vector3 position)
     {
-        float gridSize = 1 / GRID_SIZE;
+        float cellsPerUnit = 1 / GRID_SIZE;
 
         return new Vector3()
         {
-            x = Mathf.Floor(position.x * gridSize) / gridSize,
+            x = Mathf.Floor(position.x * cellsPerUnit) / cellsPerUnit,
             y = 0,
-            z = Mathf.Floor(position.z * gridSize) / gridSize
+            z = Mathf.Floor(position.z * cellsPerUnit) / cellsPerUnit
         };
     }
 }
