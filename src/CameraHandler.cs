@@ -71,9 +71,9 @@ public class CameraHandler : MonoBehaviour
         // keeps effects but mutes music.
         AudioListener.pause = Preferences.soundsEnabled == Preferences.SoundSetting.off;
 
-        var go = GameObject.FindWithTag("Music");
-        if (go == null) return;
-        var audioSource = go.GetComponent<AudioSource>();
+        var musicObject = GameObject.FindWithTag("Music");
+        if (musicObject == null) return;
+        var audioSource = musicObject.GetComponent<AudioSource>();
         audioSource.enabled = Preferences.soundsEnabled == Preferences.SoundSetting.on;
     }
 

@@ -198,9 +198,9 @@ public class Data : MonoBehaviour
     public void setResolution()
     {
         var resolution = saveFile.graphics.resolution;
-        foreach (var resolution2 in Screen.resolutions)
+        foreach (var screenResolution in Screen.resolutions)
         {
-            if (resolution2.width == resolution.width && resolution2.height == resolution.height)
+            if (screenResolution.width == resolution.width && screenResolution.height == resolution.height)
             {
                 Screen.SetResolution(resolution.width, resolution.height, Screen.fullScreen);
                 return;
