@@ -66,10 +66,10 @@ public class Car : Train {
 
                 if (rightSide)
                 {
-                    var roodDir = newRoad.transform.Find("Right");
+                    var roadDir = newRoad.transform.Find("Right");
 
-                    toPoint = roodDir.Find("Cube 01").GetComponent<TrackPoint>();
-                    fromPoint = roodDir.Find("Cube 02").GetComponent<TrackPoint>();
+                    toPoint = roadDir.Find("Cube 01").GetComponent<TrackPoint>();
+                    fromPoint = roadDir.Find("Cube 02").GetComponent<TrackPoint>();
                 }
                 else
                 {

@@ -45,7 +45,7 @@ public class DepotController : MonoBehaviour
 	public void updateTrains()
 	{
 		var selectables = new List<Selectable>();
-		var allTrainsUnlockd = true;
+		var allTrainsUnlocked = true;
 		for(int i=0; i<tracks.Length; i++) {
 			var track = tracks [i];
 			var train = track.train;
@@ -54,7 +54,7 @@ public class DepotController : MonoBehaviour
 			track.unlocked = unlocked;
 			if (!unlocked)
 			{
-				allTrainsUnlockd = false;
+				allTrainsUnlocked = false;
 			}
 			if (unlocked) {
 				selectables.Add(track.GetComponent<Selectable>());
@@ -63,7 +63,7 @@ public class DepotController : MonoBehaviour
 			}
 		}
 
-		if (allTrainsUnlockd)
+		if (allTrainsUnlocked)
 		{
 		    Data.data().steam.setAchievementAllTrainsUnlocked();
 		}

@@ -11,7 +11,7 @@ public class Dynamite : MonoBehaviour
     /// <summary>
     /// About one 60th of a second, so the chance is rolled at a fixed rate whatever the frame rate.
     /// </summary>
-    private const float threshhold = 0.016666668F;
+    private const float threshold = 0.016666668F;
 
     [Header("Config")]
     [SerializeField]
@@ -22,9 +22,9 @@ public class Dynamite : MonoBehaviour
     {
         counter += Time.deltaTime;
 
-        while (counter > threshhold)
+        while (counter > threshold)
         {
-            counter -= threshhold;
+            counter -= threshold;
             // Rolls on 0 to 100 while fireChance is limited to 0 to 1, so fireChance is a percent
             // per roll: 0.1 gives a 0.1% chance.
             if (Random.Range(0f, 100f) < fireChance)
