@@ -110,8 +110,7 @@ public class CameraHandler : MonoBehaviour
 
             moveTowards(following.transform.position + Vector3.up);
             // With the default followSpeed of 1, zoom eases toward followZoom over about 0.4 s.
-            var newZoom = Mathf.SmoothDamp(zoom, followZoom, ref zoomVelocity, followSpeed / 2.5f);
-            zoom = newZoom;
+            zoom = Mathf.SmoothDamp(zoom, followZoom, ref zoomVelocity, followSpeed / 2.5f);
         }
         else if (inputHandler.hasZoomed)
         {
@@ -120,8 +119,7 @@ public class CameraHandler : MonoBehaviour
         }
         else
         {
-            var newZoom = Mathf.SmoothDamp(zoom, inputHandler.zoomLevel, ref zoomVelocity, followSpeed / 5f);
-            zoom = newZoom;
+            zoom = Mathf.SmoothDamp(zoom, inputHandler.zoomLevel, ref zoomVelocity, followSpeed / 5f);
             if (resetAfterFollow)
             {
                 Vector3 moveVelocity = Vector3.zero;
