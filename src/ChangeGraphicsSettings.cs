@@ -68,7 +68,7 @@ public sealed class ChangeGraphicsSettings : MonoBehaviour
 
 	void applyAmbientOcclusionSetting(bool on, PostProcessingProfile profile)
 	{
-		if (!(profile == null))
+		if (profile != null)
 		{
 			profile.ambientOcclusion.enabled = on;
 			if (!on)
@@ -129,7 +129,7 @@ public sealed class ChangeGraphicsSettings : MonoBehaviour
 
 	void applyAntialiasSetting(GraphicsSettings.AntialiasSetting setting, PostProcessingProfile profile)
 	{
-		if (!(profile == null))
+		if (profile != null)
 		{
 			// Settings is a struct copy, so it must be written back for the preset to take effect.
 			AntialiasingModel.Settings settings = profile.antialiasing.settings;

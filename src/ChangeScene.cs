@@ -177,7 +177,7 @@ public sealed class ChangeScene : MonoBehaviour
 	{
 		transitionImage.gameObject.SetActive(true);
 		material.SetFloat("_Direction", 1f);
-		if (!(musicVolume == null))
+		if (musicVolume != null)
 		{
 			// Music fades over the same duration as the screen.
 			musicVolume.setVolume(0f, duration);
