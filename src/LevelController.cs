@@ -96,7 +96,7 @@ public sealed class LevelController : MonoBehaviour
     void Start()
     {
         //UI
-        parepareUI();
+        prepareUI();
 
         //Stations
         foreach(Station station in stations)
@@ -133,7 +133,7 @@ public sealed class LevelController : MonoBehaviour
         statics.combine(false);
     }
 
-    void parepareUI()
+    void prepareUI()
     {
         ui.setTimeLimit(timeLimit);
         ui.setTimeLeft(timeLimit);
@@ -237,18 +237,18 @@ public sealed class LevelController : MonoBehaviour
     public void didCrash(Train train, Transform parent)
     {
         //Count the passengers that die
-        int passangers = 0;
+        int passengers = 0;
 
         foreach(Wagon wagon in train.wagons)
         {
-            passangers += wagon.passengers;
+            passengers += wagon.passengers;
         }
 
         // Fatalities count even after the game has ended, for example trains blown up by
         // explodeAllTrains.
-        if(passangers > 0)
+        if(passengers > 0)
         {
-            Data.data().addFatalities(passangers);
+            Data.data().addFatalities(passengers);
         }
 
         if(hasEnded)
