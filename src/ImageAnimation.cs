@@ -10,7 +10,7 @@ public class ImageAnimation : MonoBehaviour
     public float changeSpeed = 1;
 
     private int currentSprite = 0;
-    private int current = 0;
+    private int currentInterval = 0;
 
     private void Awake()
     {
@@ -26,12 +26,12 @@ public class ImageAnimation : MonoBehaviour
             return;
         }
 
-        // c counts whole changeSpeed intervals since level load; each time it rises the sprite
+        // interval counts whole changeSpeed intervals since level load; each time it rises the sprite
         // moves one frame along, wrapping at the end.
-        int c = (int)((Time.timeSinceLevelLoad) / changeSpeed);
-        if (c != current)
+        int interval = (int)((Time.timeSinceLevelLoad) / changeSpeed);
+        if (interval != currentInterval)
         {
-            current = c;
+            currentInterval = interval;
             currentSprite = (currentSprite + 1) % switchBetween.Length;
             image.sprite = switchBetween[currentSprite];
         }        

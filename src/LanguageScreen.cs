@@ -27,9 +27,9 @@ public class LanguageScreen : MonoBehaviour {
         for (int i = 0; i < choices.Length; i++) {
             // One button per choice is cloned beside the prototype, and the prototype is destroyed
             // afterward.
-            var lb = Instantiate(prototype, parent);
+            var languageButton = Instantiate(prototype, parent);
             var choice = choices[i];
-            lb.setLanguage(choice.language, choice.languageId, choice.flag, setLanguage);
+            languageButton.setLanguage(choice.language, choice.languageId, choice.flag, setLanguage);
         }
         // After the first enable the prototype is gone, so a second enable would fail to clone it.
         Destroy(prototype.gameObject);

@@ -61,11 +61,11 @@ public struct LevelId
         }
         string[] components = str.Split('-');
         if (components.Length != 2) return null;
-        int w;
-        if (!int.TryParse(components[0], out w)) return null;
-        int l;
-        if (!int.TryParse(components[1], out l)) return null;
-        return new LevelId(new WorldId(w), l);
+        int worldNumber;
+        if (!int.TryParse(components[0], out worldNumber)) return null;
+        int levelNumber;
+        if (!int.TryParse(components[1], out levelNumber)) return null;
+        return new LevelId(new WorldId(worldNumber), levelNumber);
     }
 
     public override string ToString()

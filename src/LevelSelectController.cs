@@ -164,13 +164,13 @@ public sealed class LevelSelectController : MonoBehaviour {
 		setWorldInFocus(selectedWorld);
 
 		// Go grey. Note we need to set all paths even though the world might have many.
-		foreach(var worldIte in WorldId.allWorlds()) {
+		foreach(var worldId in WorldId.allWorlds()) {
 			// A world can own several paths that share its id, so every child as well as the world
 			// itself is un-greyed.
-			var parentIsSelectedWorld = WorldId.parentWorldId(worldIte) == id;
-			var isWorldSelectedWorld = worldIte == id;
+			var parentIsSelectedWorld = WorldId.parentWorldId(worldId) == id;
+			var isWorldSelectedWorld = worldId == id;
 			if(parentIsSelectedWorld || isWorldSelectedWorld) {
-				var paintWorld = worldsDropInAnimation.getWorldForWorldId(worldIte);
+				var paintWorld = worldsDropInAnimation.getWorldForWorldId(worldId);
 				paintWorld.setGrey(false, true);
 			}
 		}
