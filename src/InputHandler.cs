@@ -231,7 +231,7 @@ public class InputHandler : MonoBehaviour
         }
 
         RaycastHit hit;
-        Ray ray = GetComponent<Camera>().ScreenPointToRay((Vector3)position);
+        Ray ray = GetComponent<Camera>().ScreenPointToRay(position);
 
         // World hits are limited to the layer mask and 1000 units.
         if (Physics.Raycast(ray, out hit, 1000, layer))

@@ -29,12 +29,12 @@ public struct LevelId
 
     public static bool operator ==(LevelId id1, LevelId id2)
     {
-        return id1.Equals(obj: id2);
+        return id1.Equals(id2);
     }
 
     public static bool operator !=(LevelId id1, LevelId id2)
     {
-        return !id1.Equals(obj: id2);
+        return !id1.Equals(id2);
     }
 
     public override int GetHashCode()

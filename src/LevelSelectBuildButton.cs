@@ -5,7 +5,7 @@ public sealed class LevelSelectBuildButton : MonoBehaviour
 {
 	[SerializeField] private Image icon;
 	[SerializeField] private Text label;
-	[SerializeField] private new Button button;
+	[SerializeField] private Button button;
 	[SerializeField] private Sprite lockedIcon;
 	[SerializeField] private Sprite unlockedIcon;
 
