@@ -107,13 +107,13 @@ public sealed class GreyifyAnimation : MonoBehaviour
             instantiateAllMaterials(replacements, renderers[i]);
         }
 
-        Material[] array = new Material[replacements.Count];
-        for (int i = 0; i < array.Length; i++)
+        Material[] copies = new Material[replacements.Count];
+        for (int i = 0; i < copies.Length; i++)
         {
-            array[i] = replacements[i].replacement;
+            copies[i] = replacements[i].replacement;
         }
 
-        return array;
+        return copies;
     }
 
     private void instantiateAllMaterials(List<MaterialReplacement> replacements, MeshRenderer renderer)
