@@ -138,7 +138,7 @@ public sealed class LevelsPanel2 : MonoBehaviour
 			LevelId? toLevel = toIndex < 0 || toIndex >= cubes.Length ? null : (LevelId?)cubes[toIndex].getLevelId();
 			
 			// Only show paths that the player has unlocked
-			if (fromLevel == null || (int)dataSource.getLevelRating(fromLevel.Value) >= 1) {
+			if (fromLevel == null || dataSource.getLevelRating(fromLevel.Value) >= Rating.oneStar) {
 				addPath(paths[i].points, fromLevel, toLevel);
 			}
 		}
@@ -271,7 +271,7 @@ public sealed class LevelsPanel2 : MonoBehaviour
 
 			LevelId? pathToId = path.to.getLevelId();
 			// Levels already rated above zero were open before, so they stay available.
-			if (pathToId != null && dataSource.getLevelRating(pathToId.Value) > 0) {
+			if (pathToId != null && dataSource.getLevelRating(pathToId.Value) > Rating.notCompleted) {
 				continue;
 			}
 

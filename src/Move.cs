@@ -86,8 +86,7 @@ public class Move : MonoBehaviour
 		// holds at origin. Example: duration 0.5, 0.25s elapsed gives curve input 0.5.
 		time = Mathf.Max((Time.timeSinceLevelLoad - time) / duration, 0f);
 		var progress = curve.Evaluate(time);
-		var t = origin + (target - origin) * progress;
-		rectTransform.anchoredPosition = t;
+		rectTransform.anchoredPosition = origin + (target - origin) * progress;
 	}
 
 	public void perform(float delay = 0f, bool inverse = false)

@@ -22,9 +22,7 @@ public class NumberLabel : MonoBehaviour
 			// Despite its name, this is the count rate in units per second. Example: 0 to 100 with
 			// speed 0.4 gives 250 per second.
 			var animationLength = (to - from) / speed;
-			var counter = from + Mathf.RoundToInt(animationLength * (Time.timeSinceLevelLoad - start));
-
-			return counter;
+			return from + Mathf.RoundToInt(animationLength * (Time.timeSinceLevelLoad - start));
 		}
 
 		public bool isDoneAtTime(float time)

@@ -7,7 +7,7 @@ public class Splash : MonoBehaviour
 
     void OnTriggerEnter(Collider other)
     {
-        GameObject splash = (GameObject)Instantiate(splashEffect);
+        GameObject splash = Instantiate(splashEffect);
         splash.transform.SetParent(transform, false);
         Vector3 pos = other.transform.position;
         // The splash is placed at world height 0, below whatever entered.
