@@ -34,7 +34,7 @@ class LocalizationParser
 
 
 
-	private Pair? parseLine(int n, string line, string filename)
+	private Pair? parseLine(int lineNumber, string line, string filename)
 	{
 		// Split only cuts on \n, so a CRLF line keeps a trailing \r that has to be dropped.
 		if (line.Length > 0 && line[line.Length - 1] == '\r') {
@@ -80,31 +80,31 @@ class LocalizationParser
 		}
 		// Leading spaces are not allowed; the first character has to be the quote.
 		if (line[0] != '\"') {
-			Debug.Log("Error in " + filename + " on line " + n + ": Must start with \"");
+			Debug.Log("Error in " + filename + " on line " + lineNumber + ": Must start with \"");
 			return null;
 		}
 
-		int a = line.IndexOf('\"', 1);
-		if (a == -1) {
-			Debug.Log("Error in " + filename + " on line " + n + ": Missing first string end");
+		int keyEnd = line.IndexOf('\"', 1);
+		if (keyEnd == -1) {
+			Debug.Log("Error in " + filename + " on line " + lineNumber + ": Missing first string end");
 			return null;
 		}
-		// b is the position just after the second opening quote, so a -1 from IndexOf turns into
+		// valueStart is the position just after the second opening quote, so a -1 from IndexOf turns into
 		// 0.
-		int b = line.IndexOf('\"', a + 1) + 1;
-		if (b == 0) {
-			Debug.Log("Error in " + filename + " on line " + n + ": Missing second string start");
+		int valueStart = line.IndexOf('\"', keyEnd + 1) + 1;
+		if (valueStart == 0) {
+			Debug.Log("Error in " + filename + " on line " + lineNumber + ": Missing second string start");
 			return null;
 		}
-		int c = line.IndexOf('\"', b);
-		if (c == -1) {
-			Debug.Log("Error in " + filename + " on line " + n + ": Missing second string end");
+		int valueEnd = line.IndexOf('\"', valueStart);
+		if (valueEnd == -1) {
+			Debug.Log("Error in " + filename + " on line " + lineNumber + ": Missing second string end");
 			return null;
 		}
 
 		// Anything after the fourth quote is ignored.
-		string key = line.Substring(1, a - 1);
-		string value = line.Substring(b, c - b);
+		string key = line.Substring(1, keyEnd - 1);
+		string value = line.Substring(valueStart, valueEnd - valueStart);
 		return new Pair {
 			key = key,
 			value = value,
