@@ -64,9 +64,9 @@ public class Move : MonoBehaviour
 			var screenPoint = RectTransformUtility.WorldToScreenPoint(Camera.main, corners[0]);
 
 			// SAME SCREEN SPACE in local coordinates
-			RectTransformUtility.ScreenPointToLocalPointInRectangle(transform.parent.GetComponent<RectTransform>(), screenPoint, Camera.main, out var localP1);
+			RectTransformUtility.ScreenPointToLocalPointInRectangle(transform.parent.GetComponent<RectTransform>(), screenPoint, Camera.main, out var localPoint);
 
-			return localP1;
+			return localPoint;
 		}
 		return target;
 	}

@@ -19,10 +19,10 @@ public class NumberLabel : MonoBehaviour
 
 		public int valueAtTime(float time)
 		{
-			// Despite its name, this is the count rate in units per second. Example: 0 to 100 with
+			// The count rate in units per second. Example: 0 to 100 with
 			// speed 0.4 gives 250 per second.
-			var animationLength = (to - from) / speed;
-			return from + Mathf.RoundToInt(animationLength * (Time.timeSinceLevelLoad - start));
+			var countRate = (to - from) / speed;
+			return from + Mathf.RoundToInt(countRate * (Time.timeSinceLevelLoad - start));
 		}
 
 		public bool isDoneAtTime(float time)

@@ -75,7 +75,7 @@ public sealed class OutlineEffect : MonoBehaviour {
 		// The blur radius is one texel per width step; width 0 gives no spread.
 		outlineMaterial.SetVector("_BlurSize", new Vector2(outlineBuffer.texelSize.x, outlineBuffer.texelSize.y) * outlineWidth);
 
-		var buffer0 = prepareBuffers();
+		var tempBuffer = prepareBuffers();
 
 		Graphics.SetRenderTarget(outlineBuffer);
 		GL.Clear(false, true, Color.black);
@@ -83,14 +83,14 @@ public sealed class OutlineEffect : MonoBehaviour {
 		silhouetteMaterial.SetPass(0);
 		drawMeshes();
 
-		Graphics.SetRenderTarget(buffer0);
+		Graphics.SetRenderTarget(tempBuffer);
 		// The two passes ping-pong between the outline buffer and a temporary one, leaving the
 		// blurred result back in the outline buffer for the composite.
-		Graphics.Blit(outlineBuffer, buffer0, outlineMaterial, 0); // Horizontal blur
+		Graphics.Blit(outlineBuffer, tempBuffer, outlineMaterial, 0); // Horizontal blur
 		Graphics.SetRenderTarget(outlineBuffer);
-		Graphics.Blit(buffer0, outlineBuffer, outlineMaterial, 1); // Vertical blur
+		Graphics.Blit(tempBuffer, outlineBuffer, outlineMaterial, 1); // Vertical blur
 		// The temporary buffer is taken and released every frame, so none is held across frames.
-		RenderTexture.ReleaseTemporary(buffer0);
+		RenderTexture.ReleaseTemporary(tempBuffer);
 
 		Graphics.SetRenderTarget(null); // Remove render target
 	}
@@ -118,10 +118,10 @@ public sealed class OutlineEffect : MonoBehaviour {
 	}
 	
 	private void drawMeshes() {
-		MeshFilter[] renderers = target.GetComponentsInChildren<MeshFilter>();
+		MeshFilter[] meshFilters = target.GetComponentsInChildren<MeshFilter>();
 		
-		for (int rIdx = 0, rLen = renderers.Length; rIdx != rLen; ++rIdx) {
-			MeshFilter meshFilter   = renderers[rIdx];
+		for (int rIdx = 0, rLen = meshFilters.Length; rIdx != rLen; ++rIdx) {
+			MeshFilter meshFilter   = meshFilters[rIdx];
 			var renderer            = meshFilter.GetComponent<Renderer>();
 			
 			if (renderer == null) {

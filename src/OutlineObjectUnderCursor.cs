@@ -43,8 +43,8 @@ public sealed class OutlineObjectUnderCursor : MonoBehaviour
 			return;
 		}
 
-		var sw = objectUnderMouse.GetComponent<TrackSwitch>();
-		if (sw != null)
+		var trackSwitch = objectUnderMouse.GetComponent<TrackSwitch>();
+		if (trackSwitch != null)
 		{
 			outline.target = objectUnderMouse;
 			outline.setColor(Color.yellow);

@@ -43,9 +43,9 @@ public sealed class PanelMove : MonoBehaviour
 		var progress = (Time.time - state.startTime) / duration;
 		// The value is clamped so a delayed start holds at the from-state and overshoot holds at
 		// the end.
-		var p = curve.Evaluate(Mathf.Clamp01(progress));
+		var curvedProgress = curve.Evaluate(Mathf.Clamp01(progress));
 
-		updateProgress(state, p);
+		updateProgress(state, curvedProgress);
 
 		// State is cleared only after the final, clamped frame has been applied.
 		if (progress > 1)

@@ -122,9 +122,9 @@ public class Pop : MonoBehaviour
 			return;
 		}
 
-		var length = Mathf.Max(Time.time - time, 0f);
+		var elapsed = Mathf.Max(Time.time - time, 0f);
 
-		var relativeTime = length / duration;
+		var relativeTime = elapsed / duration;
 
 		var scaleMultiplier = currentCurve.Evaluate(relativeTime);
 
