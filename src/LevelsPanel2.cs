@@ -448,9 +448,9 @@ public sealed class LevelsPanel2 : MonoBehaviour
 	public LevelButton buttonForLevelId(LevelId levelId)
 	{
 		for (int i = 0; i < allButtons.Count; i++) {
-			LevelId? l = allButtons[i].getLevelId();
+			LevelId? buttonLevelId = allButtons[i].getLevelId();
 			// Returns the first match; for a duplicate level id, later buttons are never found.
-			if (l != null && l == levelId) {
+			if (buttonLevelId != null && buttonLevelId == levelId) {
 				return allButtons[i];
 			}
 		}
