@@ -101,7 +101,7 @@ public class Station : MonoBehaviour {
 			return;
 		}
 
-		Person pers = ((GameObject)Instantiate(personPrefab)).GetComponent<Person>();
+		Person pers = Instantiate(personPrefab).GetComponent<Person>();
 		pers.transform.parent = transform;
 
 		pers.setType(generatedPeopleTypes [UnityEngine.Random.Range (0, generatedPeopleTypes.Count ())]);
@@ -140,7 +140,7 @@ public class Station : MonoBehaviour {
 				
 			for (int j = 0, e = wagon.passengers; j < e; j++) 
 			{
-					Person pers = ((GameObject) Instantiate (personPrefab)).GetComponent<Person> ();
+					Person pers = Instantiate (personPrefab).GetComponent<Person> ();
 					pers.setType (wagon.type.Value);
 					pers.transform.parent = this.transform;
 					pers.transform.position = wagon.mesh.transform.position;
@@ -181,7 +181,7 @@ public class Station : MonoBehaviour {
 
 			for( int j = 0; j < totalPassengers; j++ )
 			{
-				Person pers = ((GameObject) Instantiate (personPrefab)).GetComponent<Person> ();
+				Person pers = Instantiate (personPrefab).GetComponent<Person> ();
 				pers.setType (type);
 				pers.transform.parent = this.transform;
 				pers.transform.position = wagon.mesh.transform.position;
@@ -202,7 +202,7 @@ public class Station : MonoBehaviour {
 						return;
 					}
 
-					GameObject item = (GameObject) Instantiate(coinPrefab);
+					GameObject item = Instantiate(coinPrefab);
 					item.transform.SetParent(thisWagon.transform, false);
 					item.transform.localPosition = thisWagon.seats[totalPassengers - 1 - thisI].transform.localPosition;
 				});

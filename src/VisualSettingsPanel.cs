@@ -343,11 +343,11 @@ public sealed class VisualSettingsPanel : MonoBehaviour
         {
             case SettingId.antialias:
                 int antialias = this.parseInt(value);
-                settings.antialias = (GraphicsSettings.AntialiasSetting) (antialias == 1 ? GraphicsSettings.AntialiasSetting.medium : antialias == 2 ? GraphicsSettings.AntialiasSetting.high : GraphicsSettings.AntialiasSetting.low);
+                settings.antialias = antialias == 1 ? GraphicsSettings.AntialiasSetting.medium : antialias == 2 ? GraphicsSettings.AntialiasSetting.high : GraphicsSettings.AntialiasSetting.low;
                 break;
             case SettingId.shadowResolution:
                 int shadow = this.parseInt(value);
-                settings.shadows = (GraphicsSettings.ShadowSetting) (shadow == 0 ? GraphicsSettings.ShadowSetting.off : shadow == 1 ? GraphicsSettings.ShadowSetting.low : shadow  == 2 ? GraphicsSettings.ShadowSetting.medium : shadow == 3 ? GraphicsSettings.ShadowSetting.high : shadow == 4 ? GraphicsSettings.ShadowSetting.veryHigh : GraphicsSettings.ShadowSetting.medium);
+                settings.shadows = shadow == 0 ? GraphicsSettings.ShadowSetting.off : shadow == 1 ? GraphicsSettings.ShadowSetting.low : shadow  == 2 ? GraphicsSettings.ShadowSetting.medium : shadow == 3 ? GraphicsSettings.ShadowSetting.high : shadow == 4 ? GraphicsSettings.ShadowSetting.veryHigh : GraphicsSettings.ShadowSetting.medium;
                 break;
             case SettingId.vsync:
                 int vsync = this.parseInt(value);
