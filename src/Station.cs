@@ -118,11 +118,9 @@ public class Station : MonoBehaviour {
 	Vector3 randomPlatformPosition()
 	{
 		Transform platform = platforms[UnityEngine.Random.Range(0, platforms.Count())];
-		Vector3 localTarget = platform.localPosition + new Vector3(UnityEngine.Random.Range(-0.5f, 0.5f) * platform.transform.localScale.x,
+		return platform.localPosition + new Vector3(UnityEngine.Random.Range(-0.5f, 0.5f) * platform.transform.localScale.x,
 			UnityEngine.Random.Range(-0.5f, 0.5f) * platform.transform.localScale.y,
 			UnityEngine.Random.Range(-0.5f, 0.5f) * platform.transform.localScale.z);
-
-		return localTarget;
 	}
 
 	public void putBackPeople(List<Wagon> wagons)

@@ -129,10 +129,9 @@ public class Train : Wagon {
 	}
 
 	public virtual TrackPoint nearestTrackPoint(PlayMode mode = PlayMode.classic) {
-		var rails = nearestTrackPiece(mode);
+		var rail = nearestTrackPiece(mode);
 
-		var point = nearestPointOnTrack(rails, mode);
-		return point;
+		return nearestPointOnTrack(rail, mode);
 	}
 
 	public TrackPoint nearestPointOnTrack(TrackPiece rail, PlayMode mode = PlayMode.classic) {
