@@ -68,14 +68,14 @@ public class Station : MonoBehaviour {
 
 	void setType(int type) {
 		this.type = type;
-		Renderer mat = stationMesh.GetComponent<Renderer> ();
-		Material[] mats = mat.sharedMaterials;
+		Renderer stationRenderer = stationMesh.GetComponent<Renderer> ();
+		Material[] mats = stationRenderer.sharedMaterials;
 		if ((mats [0].name).Contains ("Variable")) {
 			mats [0] = materials [type]; 
 		} else {
 			mats [1] = materials [type]; 
 		}
-		mat.sharedMaterials = mats;
+		stationRenderer.sharedMaterials = mats;
 	}
 
 	private void Update() {

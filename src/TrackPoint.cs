@@ -34,12 +34,12 @@ public class TrackPoint : MonoBehaviour {
 		int index = name.LastIndexOf(" ");
 		if (index == -1) return null;
 
-		var sub1 = name.Substring(0, index);
-		var sub2 = name.Substring(index + 1);
+		var baseName = name.Substring(0, index);
+		var numberText = name.Substring(index + 1);
 		int number = 0;
-		if (!int.TryParse(sub2, out number)) return null;
+		if (!int.TryParse(numberText, out number)) return null;
 
-		return new PointInfo(sub1, number);
+		return new PointInfo(baseName, number);
 	}
 
 	struct PointInfo {
@@ -62,11 +62,11 @@ public class TrackPoint : MonoBehaviour {
 	}
 
 	static TrackPoint findPrevious(PointInfo info, Transform inTransform) {
-		var nextName = info.name + " " + (info.number - 1).ToString("00");
-		Transform nextTransform = inTransform.Find(nextName);
-		if (nextTransform == null) return null;
+		var previousName = info.name + " " + (info.number - 1).ToString("00");
+		Transform previousTransform = inTransform.Find(previousName);
+		if (previousTransform == null) return null;
 
-		return nextTransform.GetComponent<TrackPoint>();
+		return previousTransform.GetComponent<TrackPoint>();
 	}
 
 	/// <summary>

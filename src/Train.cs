@@ -388,8 +388,8 @@ public class Train : Wagon {
 	}
 
 	private void updateMotorVolume() {
-		GameObject obj = mesh;
-		if (motorSound && obj != null) {
+		GameObject meshObject = mesh;
+		if (motorSound && meshObject != null) {
 			var position = Camera.main.WorldToScreenPoint(transform.position);
 			bool onScreen = position.x > 0 && position.x < Camera.main.pixelWidth && position.y > 0 && position.y < Camera.main.pixelHeight && transform.position.y > -1;
 

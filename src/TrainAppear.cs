@@ -36,9 +36,9 @@ public class TrainAppear : MonoBehaviour {
 			return;
 		}
 
-		var c = inverse ? inverseCurve : curve;
-		var p = Mathf.Clamp((Time.timeSinceLevelLoad - (startTime.Value + delay)) / duration, 0, 1);
-		var pos = c.Evaluate(p) * distance;
-		transform.localPosition = startPosition + Vector3.forward * pos;
+		var activeCurve = inverse ? inverseCurve : curve;
+		var progress = Mathf.Clamp((Time.timeSinceLevelLoad - (startTime.Value + delay)) / duration, 0, 1);
+		var offset = activeCurve.Evaluate(progress) * distance;
+		transform.localPosition = startPosition + Vector3.forward * offset;
 	}
 }

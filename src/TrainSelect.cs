@@ -25,10 +25,10 @@ public class TrainSelect : MonoBehaviour
 
 	void Update()
 	{
-		this.updatePosition();
+		this.updateScale();
 	}
 
-	void updatePosition()
+	void updateScale()
 	{
 		if (this.startTime == null)
 			return;

@@ -30,8 +30,8 @@ public class TrainsController : MonoBehaviour
 			// having nothing to offer.
 			return null;
 		} else {
-			var train = Random.Range (0, lockedTrains.Length);
-			return lockedTrains [train];
+			var index = Random.Range (0, lockedTrains.Length);
+			return lockedTrains [index];
 		}
 	}
 
