@@ -9,19 +9,19 @@ public class ThunderAnimation : MonoBehaviour {
 	[SerializeField]
 	private AnimationCurve curve;
 
-	private CanvasRenderer r;
+	private CanvasRenderer canvasRenderer;
 	private float? startTime;
 	private float? waitTime;
 
 	private void Awake() {
-		r = GetComponent<CanvasRenderer>();
+		canvasRenderer = GetComponent<CanvasRenderer>();
 	}
 
 	/// <summary>
 	/// Hidden on each enable until the next flash.
 	/// </summary>
 	private void OnEnable() {
-		r.SetAlpha(0f);
+		canvasRenderer.SetAlpha(0f);
 	}
 
 	public void animate(float delay = 0f) {
@@ -61,6 +61,6 @@ public class ThunderAnimation : MonoBehaviour {
 		float progress = (Time.timeSinceLevelLoad - (float) startTime) / duration;
 		// Clamped so a delayed start holds the curve's first value.
 		progress = progress < 0 ? 0 : progress > 1 ? 1 : progress;
-		r.SetAlpha(curve.Evaluate(progress));
+		canvasRenderer.SetAlpha(curve.Evaluate(progress));
 	}
 }

@@ -89,30 +89,30 @@ public class Wagon : MonoBehaviour
 		}
 	}
 
-	private void setTypeMaterial(Material material, MeshRenderer mesh) {
-		if (!mesh) return;
-		Material[] materials = mesh.sharedMaterials;
+	private void setTypeMaterial(Material material, MeshRenderer meshRenderer) {
+		if (!meshRenderer) return;
+		Material[] materials = meshRenderer.sharedMaterials;
 		for (int i = 0; i < materials.Length; i++) {
-			if (materials[i] == null) Debug.Log("Missing material!", mesh.gameObject);
+			if (materials[i] == null) Debug.Log("Missing material!", meshRenderer.gameObject);
 			else if (materials[i].name.StartsWith("Variable")) {
 				materials[i] = material;
 				break;
 			}
 		}
-		mesh.sharedMaterials = materials;
+		meshRenderer.sharedMaterials = materials;
 	}
 
-	private void setTypeMaterial(Material material, SkinnedMeshRenderer mesh) {
-		if (!mesh) return;
-		Material[] materials = mesh.sharedMaterials;
+	private void setTypeMaterial(Material material, SkinnedMeshRenderer skinnedMeshRenderer) {
+		if (!skinnedMeshRenderer) return;
+		Material[] materials = skinnedMeshRenderer.sharedMaterials;
 		for (int i = 0; i < materials.Length; i++) {
-			if (materials[i] == null) Debug.Log("Missing material!", mesh.gameObject);
+			if (materials[i] == null) Debug.Log("Missing material!", skinnedMeshRenderer.gameObject);
 			else if (materials[i].name.StartsWith("Variable")) {
 				materials[i] = material;
 				break;
 			}
 		}
-		mesh.sharedMaterials = materials;
+		skinnedMeshRenderer.sharedMaterials = materials;
 	}
 
 	public void setTrainType(int type) {
@@ -294,19 +294,19 @@ public class Wagon : MonoBehaviour
 		int layer = other.gameObject.layer;
 		if (layer == interactableLayer) return;
 
-		Wagon w = other.gameObject.GetComponent<Wagon>();
-		if (w == null) return;
+		Wagon otherWagon = other.gameObject.GetComponent<Wagon>();
+		if (otherWagon == null) return;
 
-		Train t = getTrain();
-		if (t == null) return;
+		Train train = getTrain();
+		if (train == null) return;
 
-		Train otherTrain = w.getTrain();
+		Train otherTrain = otherWagon.getTrain();
 		if (otherTrain == null) return;
 
-		if (t == otherTrain) return;
+		if (train == otherTrain) return;
 
 		getTrain().stopped = true;
-		w.getTrain().stopped = true;
+		otherWagon.getTrain().stopped = true;
 
 		GameObject empty = new GameObject();
 		empty.transform.position = transform.position;

@@ -2,16 +2,16 @@ using UnityEngine;
 
 public class WagonInteract : MonoBehaviour, Interactable {
 	public void interact(Vector3 point) {
-		Wagon w = transform.parent.GetComponent<Wagon>();
+		Wagon clickedWagon = transform.parent.GetComponent<Wagon>();
 
-		Train t = w.getTrain();
+		Train train = clickedWagon.getTrain();
 
-		if (!t.userControl) return;
+		if (!train.userControl) return;
 
-		t.ToggleStop();
+		train.ToggleStop();
 
-		Vector3 right = w.transform.position + w.transform.right * 5;
-		Vector3 left = w.transform.position - w.transform.right * 5;
+		Vector3 right = clickedWagon.transform.position + clickedWagon.transform.right * 5;
+		Vector3 left = clickedWagon.transform.position - clickedWagon.transform.right * 5;
 
 		float dir = 0;
 		// A click nearer the wagon's left side gives dir -1 and a click nearer its right side
@@ -23,7 +23,7 @@ public class WagonInteract : MonoBehaviour, Interactable {
 		}
 
 		// Every wagon of the clicked train bobs in the same direction, not just the clicked one.
-		foreach (Wagon wagon in t.wagons) {
+		foreach (Wagon wagon in train.wagons) {
 			Bobbing bobber = wagon.meshes.GetComponent<Bobbing>();
 			if (bobber == null) bobber = wagon.meshes.AddComponent<Bobbing>();
 

@@ -8,12 +8,12 @@ public sealed class WorldCompleteScreen : MonoBehaviour
 
 	public void show(Rating rating, string trophyId) {
 		// Maps the star rating to the localization key of its format string.
-		string formatSring = rating == Rating.oneStar ? "bronzify" :
+		string formatString = rating == Rating.oneStar ? "bronzify" :
 			rating == Rating.twoStars ? "silverify" :
 			rating == Rating.threeStars ? "goldify" : null;
 		string trophyDescription = ("trophy " + trophyId).localized();
-		string name = string.Format(formatSring.localized(), trophyDescription);
-		title.text = string.Format("trophy achieved".localized(), name);
+		string trophyName = string.Format(formatString.localized(), trophyDescription);
+		title.text = string.Format("trophy achieved".localized(), trophyName);
 		// The subtitle key uses the rating's number, so twoStars gives "completed region 2".
 		subtitle.text = ("completed region " + ((int)rating)).localized();
 	}

@@ -109,8 +109,8 @@ public class WorldController : MonoBehaviour
 	}
 
     public LevelId? nextLevel (LevelId from) {
-		var levelId = nextLevel (levelForId (from));
-		return levelId == null ? (LevelId?) null : levelId.levelId;
+		var level = nextLevel (levelForId (from));
+		return level == null ? (LevelId?) null : level.levelId;
 	}
 
 	// Returns a level that doesn't have any dependecies from level that hasn't been completed yet
@@ -126,13 +126,13 @@ public class WorldController : MonoBehaviour
 
 		while (level != null) {
 			Level next = null;
-			foreach (var dependecyLevelId in level.dependencies) {
-				if (dependecyLevelId != from.levelId) {
-					var dependecy = levelForId (dependecyLevelId);
-					if (levelAccessible (dependecy)) {
-						return dependecy;
+			foreach (var dependencyLevelId in level.dependencies) {
+				if (dependencyLevelId != from.levelId) {
+					var dependency = levelForId (dependencyLevelId);
+					if (levelAccessible (dependency)) {
+						return dependency;
 					}
-					next = dependecy;
+					next = dependency;
 				}
 			}
 			level = next;
@@ -147,7 +147,7 @@ public class WorldController : MonoBehaviour
 	/// </summary>
 	public LevelId? suggestedLevelInLevels (LevelId[] levelIds) {
 		var data = Data.data();
-		LevelId? incompleteLevel = null;
+		LevelId? lastAccessibleLevel = null;
 		for (int i = 0; i < levelIds.Length; i++) {
 			var levelId = levelIds [i];
 			if (!levelAccessible (levelId)) {
@@ -156,9 +156,9 @@ public class WorldController : MonoBehaviour
 			if (data.getRating (levelId) == Rating.notCompleted) {
 				return levelId;
 			}
-			incompleteLevel = levelId;
+			lastAccessibleLevel = levelId;
 		}
-		return incompleteLevel;
+		return lastAccessibleLevel;
 	}
 
 	// Return the minimum rating of any level in this world
