@@ -119,7 +119,7 @@ public class WaitScreen : MonoBehaviour
 	}
 
 	private void checkFirstLevelAchievement() {
-		LevelId firstLevel = new LevelId(new WorldId(4), 1);
+		LevelId firstLevel = new LevelId(WorldId.winterWorld, 1);
 		Rating firstLevelStars = Data.data().getRating(firstLevel);
 		if (firstLevelStars != Rating.notCompleted) {
 			Data.data().steam.setAchievementForLevel(firstLevel);
@@ -127,7 +127,7 @@ public class WaitScreen : MonoBehaviour
 	}
 
 	private void checkFirstTwoWorldsAchievement() {
-		WorldId world = new WorldId(2);
+		WorldId world = WorldId.grasslandsWorld;
 		Rating stars = Data.data().ratingForWorld(world);
 		if (stars != Rating.notCompleted) {
 			Data.data().steam.setAchievementForWorld(world, stars);
