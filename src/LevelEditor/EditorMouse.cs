@@ -101,9 +101,7 @@ namespace LevelEditor
 
                 // The collider hit may be a child of the piece, so the piece whose hierarchy
                 // contains it is the one returned. Returns null if no listed instance owns it.
-                PieceInstance found = instances.Find(instance => hitObject.transform.IsChildOf(instance.gameObject.transform));
-
-                return found;
+                return instances.Find(instance => hitObject.transform.IsChildOf(instance.gameObject.transform));
             }
             return null;
         }
