@@ -128,16 +128,16 @@ namespace LevelEditor
         /// </summary>
         private void connectTracks()
         {
-            var trackConnectors = _tuples.SelectMany(x => x.correspondingObject.GetComponentsInChildren<TrackPiece>());
-            foreach (var connector in trackConnectors)
+            var trackPieces = _tuples.SelectMany(x => x.correspondingObject.GetComponentsInChildren<TrackPiece>());
+            foreach (var trackPiece in trackPieces)
             {
                 // Plain tracks are connected before switches make their initial connection.
-                TracksManager.connectTrack(connector.startConnector);
-                TracksManager.connectTrack(connector.endConnector);
+                TracksManager.connectTrack(trackPiece.startConnector);
+                TracksManager.connectTrack(trackPiece.endConnector);
             }
 
-            var switchConnectors = _tuples.SelectMany(x => x.correspondingObject.GetComponentsInChildren<TrackSwitch>());
-            foreach (var switchPiece in switchConnectors)
+            var switchPieces = _tuples.SelectMany(x => x.correspondingObject.GetComponentsInChildren<TrackSwitch>());
+            foreach (var switchPiece in switchPieces)
             {
                 switchPiece.initialConnect();
             }
@@ -145,14 +145,14 @@ namespace LevelEditor
 
         private GameObject makePlaymodeInstance(PieceInstance piece)
         {
-            var obj = Instantiate(piece.piece.prefab, transform);
-            obj.transform.position = piece.position;
-            obj.transform.eulerAngles = obj.transform.eulerAngles.set(y: piece.rotation);
-            obj.transform.localScale = EditorMath.setFlip(obj.transform.localScale, piece.flipped);
+            var playmodeObject = Instantiate(piece.piece.prefab, transform);
+            playmodeObject.transform.position = piece.position;
+            playmodeObject.transform.eulerAngles = playmodeObject.transform.eulerAngles.set(y: piece.rotation);
+            playmodeObject.transform.localScale = EditorMath.setFlip(playmodeObject.transform.localScale, piece.flipped);
 
             // Copies start inactive, so only the editor instances show until a swap.
-            obj.SetActive(false);
-            return obj;
+            playmodeObject.SetActive(false);
+            return playmodeObject;
         }
 
         /// <summary>

@@ -53,8 +53,8 @@ namespace LevelEditor {
                 return;
             }
             try {
-                int num = int.Parse(input);
-                level.properties.passengerTarget = num;
+                int passengerTarget = int.Parse(input);
+                level.properties.passengerTarget = passengerTarget;
             } catch (System.FormatException) {
             } catch (System.OverflowException) {
             }
@@ -65,8 +65,8 @@ namespace LevelEditor {
                 return;
             }
             try {
-                int num = int.Parse(input);
-                level.properties.timeLimit = num;
+                int timeLimit = int.Parse(input);
+                level.properties.timeLimit = timeLimit;
             } catch (System.FormatException) {
             } catch (System.OverflowException) {
             }

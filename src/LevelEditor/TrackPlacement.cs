@@ -49,8 +49,8 @@ namespace LevelEditor
             // left out, so only the ones still free are counted at the candidate spots.
             foreach (var connector in connectors)
             {
-                var matchingConnectors2 = connector.matchingConnectors2();
-                if (matchingConnectors2[0] == null)
+                var matchingConnectors = connector.matchingConnectors2();
+                if (matchingConnectors[0] == null)
                 {
                     maleConnectors.Add(connector);
                 }
@@ -67,8 +67,8 @@ namespace LevelEditor
                     var requiredConnections = piece.type == PieceType.road ? 2 : 1;
                     foreach (var maleConnector in maleConnectors)
                     {
-                        var matchingconnectors2 = maleConnector.matchingConnectors2();
-                        if (matchingconnectors2[0] != null)
+                        var matchingConnectors = maleConnector.matchingConnectors2();
+                        if (matchingConnectors[0] != null)
                         {
                             // The count is not reset between connectors, only between candidate
                             // spots, so any two free connectors on a road can satisfy it.
