@@ -48,35 +48,35 @@ namespace LevelEditor
 
             var point = train.nearestTrackPoint(PlayMode.levelEditor);
             TrackPoint better = null;
-            var a = point.previous;
-            var b = point.next;
+            var prevPoint = point.previous;
+            var nextPoint = point.next;
             // Either neighbour missing rejects the spot, so the single-neighbour branches below
             // are never reached.
-            if (a == null || b == null)
+            if (prevPoint == null || nextPoint == null)
             {
                 goodSpot = false;
             }
             else
             {
-                if (a == null)
+                if (prevPoint == null)
                 {
-                    better = b;
-                } else if (b == null)
+                    better = nextPoint;
+                } else if (nextPoint == null)
                 {
-                    better = a;
+                    better = prevPoint;
                 } else
                 {
                     // A point far ahead of the train picks the neighbour on which side gets the
                     // forward walk: the neighbour nearer the front is passed over and the other
                     // one is used.
                     Vector3 testPoint = train.transform.position + train.transform.forward * 1000.0f;
-                    if (Vector3.Distance(testPoint, a.transform.position) < Vector3.Distance(testPoint, b.transform.position))
+                    if (Vector3.Distance(testPoint, prevPoint.transform.position) < Vector3.Distance(testPoint, nextPoint.transform.position))
                     {
-                        better = b;
+                        better = nextPoint;
                     }
                     else
                     {
-                        better = a;
+                        better = prevPoint;
                     }
                 }
 
@@ -247,18 +247,18 @@ namespace LevelEditor
             // find this train from any of those tracks.
             foreach (var wagon in train.wagons)
             {
-                var connectedTrack = wagon.toPoint.trackPiece();
+                var toTrack = wagon.toPoint.trackPiece();
                 // Find returns null if no tuple holds the track, and .editorInstance then throws.
-                var trackPiece = tracksManager.tuples.Find(x => x.correspondingObject.GetComponentsInChildren<TrackPiece>().Any(y => y == connectedTrack)).editorInstance;
-                if (!connectedTracks.Contains(trackPiece))
+                var toTrackInstance = tracksManager.tuples.Find(x => x.correspondingObject.GetComponentsInChildren<TrackPiece>().Any(y => y == toTrack)).editorInstance;
+                if (!connectedTracks.Contains(toTrackInstance))
                 {
-                    connectedTracks.Add(trackPiece);
+                    connectedTracks.Add(toTrackInstance);
                 }
-                var connectedTrack2 = wagon.fromPoint.trackPiece();
-                var trackPiece2 = tracksManager.tuples.Find(x => x.correspondingObject.GetComponentsInChildren<TrackPiece>().Any(y => y == connectedTrack2)).editorInstance;
-                if (!connectedTracks.Contains(trackPiece2))
+                var fromTrack = wagon.fromPoint.trackPiece();
+                var fromTrackInstance = tracksManager.tuples.Find(x => x.correspondingObject.GetComponentsInChildren<TrackPiece>().Any(y => y == fromTrack)).editorInstance;
+                if (!connectedTracks.Contains(fromTrackInstance))
                 {
-                    connectedTracks.Add(trackPiece2);
+                    connectedTracks.Add(fromTrackInstance);
                 }
             }
 
