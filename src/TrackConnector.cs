@@ -25,7 +25,7 @@ public class TrackConnector : MonoBehaviour {
 	/// Returns an array sized to all hits, so when this connector was among them the last slot
 	/// stays null; callers must stop at the first null.
 	/// </summary>
-	public TrackConnector[] overlappingConnectors2() {
+	public TrackConnector[] overlappingConnectors() {
 		int layer = 1 << LayerMask.NameToLayer("TrackConnectors");
 		// To avoid allocations, create the array with a fixed larger size.
 		Collider[] colliders = new Collider[5]; 
@@ -57,8 +57,8 @@ public class TrackConnector : MonoBehaviour {
 		return connectors;
 	}
 
-	public TrackConnector[] matchingConnectors2() {
-		TrackConnector[] overlapping = overlappingConnectors2();
+	public TrackConnector[] matchingConnectors() {
+		TrackConnector[] overlapping = overlappingConnectors();
 		var length = overlapping.Length;
 
 		// Points from the connector centre to its outward tip, half the local z scale ahead.

@@ -31,12 +31,12 @@ public class TrackSwitch : MonoBehaviour, Interactable {
 	}
 
 	public void initialConnect() {
-		var fromConnectors = fromConnector.matchingConnectors2();
+		var fromConnectors = fromConnector.matchingConnectors();
 		// Only the first match is used; with no match switchFrom stays null and the connect below
 		// fails.
 		switchFrom = fromConnectors.Length == 0 ? null : fromConnectors[0];
 
-		var toConnectors = toConnector.matchingConnectors2();
+		var toConnectors = toConnector.matchingConnectors();
 		var length = toConnectors.Length;
 		this.switchBetween = toConnectors;
 		this.switchBetweenLength = 0; 

@@ -46,7 +46,7 @@ public class TracksManager : MonoBehaviour {
 
 	public static void connectTrack(TrackConnector connector) {
 		if (connector == null) return;
-		var matching = connector.matchingConnectors2();
+		var matching = connector.matchingConnectors();
 		var length = matching.Length;
 		for (var idx = 0; idx < length; idx++) { 
 			var match = matching[idx];

@@ -54,7 +54,7 @@ namespace LevelEditor {
                 });
 
             foreach(var connector in railConnectors) {
-                var matchingConnectors = connector.matchingConnectors2();
+                var matchingConnectors = connector.matchingConnectors();
                 if(matchingConnectors[0] != null)
                     continue;
 
@@ -66,7 +66,7 @@ namespace LevelEditor {
                 instantiatedIndicators.Add(newIndicator);
             }
             foreach(var connector in roadConnectors) {
-                var matchingConnectors = connector.matchingConnectors2();
+                var matchingConnectors = connector.matchingConnectors();
                 if(matchingConnectors[0] != null)
                     continue;
 

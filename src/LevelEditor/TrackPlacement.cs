@@ -49,7 +49,7 @@ namespace LevelEditor
             // left out, so only the ones still free are counted at the candidate spots.
             foreach (var connector in connectors)
             {
-                var matchingConnectors = connector.matchingConnectors2();
+                var matchingConnectors = connector.matchingConnectors();
                 if (matchingConnectors[0] == null)
                 {
                     maleConnectors.Add(connector);
@@ -67,7 +67,7 @@ namespace LevelEditor
                     var requiredConnections = piece.type == PieceType.road ? 2 : 1;
                     foreach (var maleConnector in maleConnectors)
                     {
-                        var matchingConnectors = maleConnector.matchingConnectors2();
+                        var matchingConnectors = maleConnector.matchingConnectors();
                         if (matchingConnectors[0] != null)
                         {
                             // The count is not reset between connectors, only between candidate
